@@ -75,7 +75,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model {
         }
         
         /// <summary>
-        ///   Looks up a localized format string similar to {0:ddd} {1}.
+        ///   Looks up a localized format string similar to ddd d MMM (a bare date pattern).
         /// </summary>
         internal static string DefaultDayFormatText {
             get {

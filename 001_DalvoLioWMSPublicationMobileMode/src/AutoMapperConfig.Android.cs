@@ -35,49 +35,53 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 		{
 			// Every map is created through the static Mapper, so this runs once at startup before
 			// any mapping takes place.
-			ScheduleMapping();
-			LeaveMapping();
-			SchoolScheduleMapping();
-			ReplacementMapping();
-			AvailabilityMapping();
-			FreizeitMapping();
-            WorkedHoursMapping();
-			TimeRegistrationMapping();
+			Mapper.Initialize(cfg =>
+			{
+			cfg.DestinationMemberNamingConvention = new WholeNameNamingConvention();
+			ScheduleMapping(cfg);
+			LeaveMapping(cfg);
+			SchoolScheduleMapping(cfg);
+			ReplacementMapping(cfg);
+			AvailabilityMapping(cfg);
+			FreizeitMapping(cfg);
+            WorkedHoursMapping(cfg);
+			TimeRegistrationMapping(cfg);
+			});
 		}
 
 		/// <summary>
 		/// Schedules the mapping.
 		/// </summary>
-		private static void ScheduleMapping()
+		private static void ScheduleMapping(IMapperConfigurationExpression cfg)
 		{
 			// Period is mapped on its own so that types holding a Period can map it through
 			// AutoMapper.
-			Mapper.CreateMap<XEmployee.Period, Entities.Period>();
-			Mapper.CreateMap<XSchedule.Shift, Entities.Schedule.Shift>();
+			cfg.CreateMap<XEmployee.Period, Entities.Period>();
+			cfg.CreateMap<XSchedule.Shift, Entities.Schedule.Shift>();
 		}
 
 		/// <summary>
 		/// Leaves the mapping.
 		/// </summary>
-		private static void LeaveMapping()
+		private static void LeaveMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XLeaveBalance.LeaveBalanceTask, CurrentLeaveBalanceTask>();
-			Mapper.CreateMap<XLeaveBalance.LeaveBalanceMutation, LeaveBalanceMutation>();
-			Mapper.CreateMap<XLeaveBalance.LeaveBalanceMutationType, LeaveBalanceMutationType>();
-			Mapper.CreateMap<XLeaveRequest.LeaveRequestDetail, LeaveRequestDetail>();
+			cfg.CreateMap<XLeaveBalance.LeaveBalanceTask, CurrentLeaveBalanceTask>();
+			cfg.CreateMap<XLeaveBalance.LeaveBalanceMutation, LeaveBalanceMutation>();
+			cfg.CreateMap<XLeaveBalance.LeaveBalanceMutationType, LeaveBalanceMutationType>();
+			cfg.CreateMap<XLeaveRequest.LeaveRequestDetail, LeaveRequestDetail>();
 			// ReverseMap lets a request state chosen in the app be sent back to the service.
-			Mapper.CreateMap<XLeaveRequest.RequestState, RequestState>()
+			cfg.CreateMap<XLeaveRequest.RequestState, RequestState>()
 				.ReverseMap();
 		}
 
 		/// <summary>
 		/// School schedule mapping
 		/// </summary>
-		private static void SchoolScheduleMapping()
+		private static void SchoolScheduleMapping(IMapperConfigurationExpression cfg)
 		{
 			// ConvertUsing replaces member mapping entirely, so a property added to Pattern or to
 			// the contract is copied only if set here.
-			Mapper.CreateMap<XSchoolSchedule.EmployeeSchoolSchedule, Pattern>().ConvertUsing(source =>
+			cfg.CreateMap<XSchoolSchedule.EmployeeSchoolSchedule, Pattern>().ConvertUsing((source, destination) =>
 			{
 				var pattern = new Pattern()
 				{
@@ -106,7 +110,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 
 
 
-			Mapper.CreateMap<Pattern, XSchoolSchedule.EmployeeSchoolSchedule>().ConvertUsing(source =>
+			cfg.CreateMap<Pattern, XSchoolSchedule.EmployeeSchoolSchedule>().ConvertUsing((source, destination) =>
 			{
 				var employeeSchoolSchedule = new XSchoolSchedule.EmployeeSchoolSchedule()
 				{
@@ -139,11 +143,11 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 		/// <summary>
 		/// Replacement mapping
 		/// </summary>
-		private static void ReplacementMapping()
+		private static void ReplacementMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XReplacement.ReplacementResponseState, ReplacementResponseState>();
-			Mapper.CreateMap<XReplacement.ReplacementState, ReplacementRequestState>();
-			Mapper.CreateMap<XReplacement.EmployeeReplacementShiftDetail, EligibleReplacementShift>()
+			cfg.CreateMap<XReplacement.ReplacementResponseState, ReplacementResponseState>();
+			cfg.CreateMap<XReplacement.ReplacementState, ReplacementRequestState>();
+			cfg.CreateMap<XReplacement.EmployeeReplacementShiftDetail, EligibleReplacementShift>()
 				.ForMember(dest => dest.ReplacementId, opt => opt.MapFrom(src => src.Id))
 				.ForMember(dest => dest.Department, opt => opt.MapFrom(src => src.DepartmentName))
 				.ForMember(dest => dest.ShopDescriptionWorkedFor, opt => opt.MapFrom(src => src.ShopName))
@@ -154,27 +158,27 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 
 			//For posting it is only necessary to map the submitted replacement response
 			//for all others ignore as unnecessary 
-			var replacementMapping = Mapper.CreateMap<EligibleReplacementShift, XReplacement.EmployeeReplacementShiftDetail>();
-			// Ignore every member first so that only the Id mapped on the next line is sent back;
-			// any other destination member stays at its default unless given its own ForMember
-			// after this call.
-			replacementMapping.ForAllMembers(m => m.Ignore());
+			var replacementMapping = cfg.CreateMap<EligibleReplacementShift, XReplacement.EmployeeReplacementShiftDetail>();
+			// Only the Id mapped on the next line is sent back; every other destination member is
+			// ignored after it and stays at its default unless given its own ForMember before that
+			// call.
 			replacementMapping.ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.ReplacementId));
+			replacementMapping.ForAllOtherMembers(m => m.Ignore());
 		}
 
 		/// <summary>
 		/// Availability mapping
 		/// </summary>
-		private static void AvailabilityMapping()
+		private static void AvailabilityMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XAvailability.EmployeeAvailability, Availability>()
+			cfg.CreateMap<XAvailability.EmployeeAvailability, Availability>()
 				.ForMember(dest => dest.Start, opt => opt.MapFrom(src => src.StartTime))
 				.ForMember(dest => dest.End, opt => opt.MapFrom(src => src.EndTime))
 				.ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.EmployeeAvailabilityId));
 
 			// Reverse of the map above, so availability edited in the app can be sent back with
 			// its Id.
-			Mapper.CreateMap<Availability, XAvailability.EmployeeAvailability>()
+			cfg.CreateMap<Availability, XAvailability.EmployeeAvailability>()
 				.ForMember(dest => dest.StartTime, opt => opt.MapFrom(src => src.Start))
 				.ForMember(dest => dest.EndTime, opt => opt.MapFrom(src => src.End))
 				.ForMember(dest => dest.EmployeeAvailabilityId, opt => opt.MapFrom(src => src.Id));
@@ -183,14 +187,14 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 		/// <summary>
 		/// Freizeit mapping
 		/// </summary>
-		private static void FreizeitMapping()
+		private static void FreizeitMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XFreizeit.EmployeeFreizeit, Freizeit>()
+			cfg.CreateMap<XFreizeit.EmployeeFreizeit, Freizeit>()
 				.ForMember(dest => dest.Start, opt => opt.MapFrom(src => src.StartTime))
 				.ForMember(dest => dest.End, opt => opt.MapFrom(src => src.EndTime));
 
 			// Reverse of the map above, so time off entered in the app can be sent back.
-			Mapper.CreateMap<Freizeit, XFreizeit.EmployeeFreizeit>()
+			cfg.CreateMap<Freizeit, XFreizeit.EmployeeFreizeit>()
 				.ForMember(dest => dest.StartTime, opt => opt.MapFrom(src => src.Start))
 				.ForMember(dest => dest.EndTime, opt => opt.MapFrom(src => src.End));
 		}
@@ -198,18 +202,18 @@ namespace DalvoLio.WMS.Publication.Mobile.Model
 		/// <summary>
 		/// Worked Hours On Day mapping
 		/// </summary>
-		private static void WorkedHoursMapping()
+		private static void WorkedHoursMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XWorkedHours.EmployeeWorkedHoursOnDay, WorkedHoursOnDay>();
+			cfg.CreateMap<XWorkedHours.EmployeeWorkedHoursOnDay, WorkedHoursOnDay>();
 		}
 
 		/// <summary>
 		/// Time registration mapping
 		/// </summary>
-		private static void TimeRegistrationMapping()
+		private static void TimeRegistrationMapping(IMapperConfigurationExpression cfg)
 		{
-			Mapper.CreateMap<XTimeRegistration.ClockStatus, ClockStatus>();
-			Mapper.CreateMap<XTimeRegistration.EmployeeClockTimeStatus, EmployeeClockTimeStatus>();
+			cfg.CreateMap<XTimeRegistration.ClockStatus, ClockStatus>();
+			cfg.CreateMap<XTimeRegistration.EmployeeClockTimeStatus, EmployeeClockTimeStatus>();
 		}
 	}
 }

@@ -22,5 +22,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Entities
         Freizeit = 64,
         WorkedHours = 128,
         TimeRegistration = 256,
+        EmployeeInformation = 512,
     }
 }

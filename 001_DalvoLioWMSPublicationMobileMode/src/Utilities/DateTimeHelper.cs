@@ -9,7 +9,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Utilities
         /// Returns the ISO 8601 week number and the ISO year, which differs from the calendar year
         /// near new year.
         /// </summary>
-        public static void GetIsoWeekAndYear(DateTime date, out short year, out short weekNumber)
+        public static void GetIsoWeekAndYear(this DateTime date, out short year, out short weekNumber)
         {
             var calendar = CultureInfo.InvariantCulture.Calendar;
             var day = calendar.GetDayOfWeek(date);

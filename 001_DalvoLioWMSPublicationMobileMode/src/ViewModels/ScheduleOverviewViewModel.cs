@@ -1,18 +1,17 @@
 using System;
 using DalvoLio.WMS.Publication.Mobile.Model.Entities;
 using System.Collections.Generic;
-using DalvoLio.WMS.Publication.Mobile.Model.Entities.Account;
 using DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Clients;
 using System.Linq;
 using System.Globalization;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings;
-using DalvoLio.WMS.Publication.Mobile.Model.Services;
 using AutoMapper;
 using DalvoLio.WMS.Publication.WebApi.Contract.Schedule;
 using DalvoLio.WMS.Publication.WebApi.Contract.Replacement;
 using Shift = DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule.Shift;
+using ReplacementResponseState = DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule.ReplacementResponseState;
 
 namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
 {
@@ -254,7 +253,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
                 {
                     var requestedMappedShift = new RequestedReplacementShift(requestedRepacementShift)
                     {
-                        RequestState = requestedReplacement.State,
+                        RequestState = Mapper.Map<ReplacementRequestState>(requestedReplacement.State),
                         ReplacementId = requestedReplacement.Id,
                         Year = year,
                         Week = week,

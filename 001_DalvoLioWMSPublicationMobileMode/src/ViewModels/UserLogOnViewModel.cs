@@ -38,9 +38,9 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
         private void InitializeAuthenticator()
         {
             EnvironmentSettings environmentSettings = DependencyService.Get<IEnvironmentSettingsProvider>().GetEnvironmentSettings();
-            AuthenticationState.Authenticator = new DalvoLioOAuth2Authenticator("YOUR_CLIENT_ID", "openid",
+            AuthenticationState.Authenticator = new DalvoLioOAuth2Authenticator(Constants.OAuth2ClientId, "openid",
                 new Uri(environmentSettings.PublicationIdentityEndpoint + "connect/v2/authorize"),
-                new Uri("com.velvador.rrjobapp:/oauth2redirect"))
+                new Uri("com.dalvoliowfm.rrjobapp:/oauth2redirect"))
             {
                 State = new Xamarin.Auth.OAuth2.State
                 {

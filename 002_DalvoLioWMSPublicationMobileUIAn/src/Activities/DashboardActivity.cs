@@ -204,7 +204,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
         /// </summary>
         private void GoToModuleWithNotification()
         {
-            if (ViewModel.NotificationModule == NotificationModule.Schedule)
+            if (ViewModel.NotificationModule == NotificationModule.ScheduleOverview)
             {
                 StartSchedule();
             }
@@ -212,9 +212,9 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
 
         private void DetermineTiles()
         {
-            SetButtonAttributes(Features.ScheduleOverview, _buttonSchedule);
-            SetButtonAttributes(Features.ScheduleOverviewStudent, _buttonSchoolSchedule);
-            SetButtonAttributes(Features.LeaveRequests, _buttonLeave);
+            SetButtonAttributes(Features.Schedule, _buttonSchedule);
+            SetButtonAttributes(Features.SchoolSchedule, _buttonSchoolSchedule);
+            SetButtonAttributes(Features.Leave, _buttonLeave);
             SetButtonAttributes(Features.Availability, _buttonAvailability);
             SetButtonAttributes(Features.WorkedHours, _buttonWorkedHours);
             SetButtonAttributes(Features.TimeRegistration, _buttonTimeRegistration);
@@ -228,10 +228,10 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
 
             // This tile depends on ApplicableFeatures, not EnabledFeatures; once applicable it is
             // shown and then enabled or disabled like the rest.
-            if (((int)ViewModel.ApplicableFeatures & (int)Features.ViewFreetimeHolidays) == (int)Features.ViewFreetimeHolidays)
+            if (((int)ViewModel.ApplicableFeatures & (int)Features.Freizeit) == (int)Features.Freizeit)
             {
                 _buttonFreizeit.Visibility = ViewStates.Visible;
-                SetButtonAttributes(Features.ViewFreetimeHolidays, _buttonFreizeit);
+                SetButtonAttributes(Features.Freizeit, _buttonFreizeit);
             }
         }
 

@@ -6,7 +6,7 @@ using Android.OS;
 using Android.Util;
 using DalvoLio.WMS.Publication.Mobile.Model.Entities;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings;
-using DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings.AppSettings;
+using static DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings.AppSettings;
 using DalvoLio.WMS.Publication.Mobile.Model.ViewModels;
 using DalvoLio.WMS.Publication.Mobile.UI.Android.Common;
 using DalvoLio.WMS.Publication.Mobile.UI.Android.Helpers;
@@ -89,7 +89,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
                     SettingsManager.AddOrUpdateValue("ScheduledYear", scheduledYear);
                     // The module marker is written last, only after both schedule values have been
                     // saved.
-                    SettingsManager.AddOrUpdateValue("NotificationModule", NotificationModule.Schedule.ToString());
+                    SettingsManager.AddOrUpdateValue("NotificationModule", NotificationModule.ScheduleOverview.ToString());
                 }
             }
         }

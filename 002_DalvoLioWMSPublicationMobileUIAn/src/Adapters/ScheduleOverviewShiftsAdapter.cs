@@ -172,7 +172,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
                 };
                 declineButton.Click += (sender, e) =>
                 {
-                    eligibleShift.ResponseState = ReplacementResponseState.Rejected;
+                    eligibleShift.ResponseState = ReplacementResponseState.Refused;
                     _handleReplacementResponse.Invoke(eligibleShift);
                 };
                 buttons.Visibility = ViewStates.Visible;

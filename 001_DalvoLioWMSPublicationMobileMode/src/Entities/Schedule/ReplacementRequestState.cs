@@ -7,6 +7,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule
         /// </summary>
         Requested,
         Pending,
-        Rejected
+        Rejected,
+        Accepted
     }
 }

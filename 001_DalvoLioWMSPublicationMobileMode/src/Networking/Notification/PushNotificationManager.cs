@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Authentication;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Clients;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings;
-using DalvoLio.WMS.Publication.Mobile.Model.Ressources.Strings;
 
 namespace DalvoLio.WMS.Publication.Mobile.Model.Networking.Notification
 {

@@ -15,7 +15,11 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings
                              ? androidSettings.GetString("RR.Environment", "Production")
                              : "Production";
 
-            return GetEnvironmentSettings(environment);
+            var settings = GetEnvironmentSettings(environment);
+            var identityEndpoint = androidSettings.GetString("RR.IdentityEndpoint", null);
+            if (isUsingEnvironmentSettings && !string.IsNullOrWhiteSpace(identityEndpoint))
+                settings.PublicationIdentityEndpoint = identityEndpoint;
+            return settings;
         }
     }
 }

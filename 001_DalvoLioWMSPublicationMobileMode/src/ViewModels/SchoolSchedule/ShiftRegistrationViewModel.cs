@@ -178,7 +178,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.SchoolSchedule
 
             if (overlappingShift)
             {
-                RaiseCodedError(Enumerations.MobileCodedError.NewTimePeriodOverlapsOtherPeriod);
+                RaiseCodedError(Networking.ErrorConstants.OverlappingSchoolShiftWithinDay);
 
                 return false;
             }

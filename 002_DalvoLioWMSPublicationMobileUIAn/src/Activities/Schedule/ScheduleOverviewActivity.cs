@@ -6,7 +6,7 @@ using Android.Widget;
 using DalvoLio.WMS.Publication.Mobile.Model.Entities;
 using DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule;
 using DalvoLio.WMS.Publication.Mobile.Model.Extensions;
-using DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings.AppSettings;
+using static DalvoLio.WMS.Publication.Mobile.Model.Networking.Settings.AppSettings;
 using DalvoLio.WMS.Publication.Mobile.Model.Utilities;
 using DalvoLio.WMS.Publication.Mobile.Model.ViewModels;
 using DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Calendar;

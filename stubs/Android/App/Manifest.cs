@@ -1,0 +1,60 @@
+// Stands in for the manifest attributes of Android.App (Mono.Android): ActivityAttribute,
+// IntentFilterAttribute, ServiceAttribute. The phone reads them to start the MainLauncher activity,
+// to match intents and for NoHistory and SingleTop.
+using System;
+using Android.Content.PM;
+
+namespace Android.App
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ActivityAttribute : Attribute
+	{
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public string Theme { get; set; }
+		public string Name { get; set; }
+		public bool MainLauncher { get; set; }
+		public bool NoHistory { get; set; }
+		public bool Exported { get; set; }
+		public LaunchMode LaunchMode { get; set; }
+		public ScreenOrientation ScreenOrientation { get; set; }
+		public ConfigChanges ConfigurationChanges { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute(string[] actions) { Actions = actions; }
+
+		public string[] Actions { get; private set; }
+		public string[] Categories { get; set; }
+		public string DataScheme { get; set; }
+		public string[] DataSchemes { get; set; }
+		public string DataHost { get; set; }
+		public string[] DataHosts { get; set; }
+		public string DataPath { get; set; }
+		public string[] DataPaths { get; set; }
+		public string DataPathPrefix { get; set; }
+		public string[] DataPathPrefixes { get; set; }
+		public bool AutoVerify { get; set; }
+		public int Priority { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ServiceAttribute : Attribute
+	{
+		public string Name { get; set; }
+		public bool Exported { get; set; }
+		public bool Enabled { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
+	public sealed class MetaDataAttribute : Attribute
+	{
+		public MetaDataAttribute(string name) { Name = name; }
+
+		public string Name { get; private set; }
+		public string Value { get; set; }
+		public string Resource { get; set; }
+	}
+}

@@ -1,0 +1,155 @@
+// Stands in for small parts of Mono.Android: Android.Graphics (Color, Typeface), Android.Graphics.Drawables,
+// Android.Media, Android.Animation, Android.Util.Log, and the preference screen (PreferenceActivity).
+using System;
+
+namespace Android.Graphics
+{
+	public struct Color
+	{
+		readonly int _argb;
+
+		public Color(int argb) { _argb = argb; }
+
+		public Color(int r, int g, int b) : this(r, g, b, 255) { }
+
+		public Color(int r, int g, int b, int a) { _argb = (a << 24) | (r << 16) | (g << 8) | b; }
+
+		public byte A => (byte)(_argb >> 24);
+		public byte R => (byte)(_argb >> 16);
+		public byte G => (byte)(_argb >> 8);
+		public byte B => (byte)_argb;
+
+		public static Color Black => new Color(unchecked((int)0xFF000000));
+		public static Color White => new Color(unchecked((int)0xFFFFFFFF));
+		public static Color DarkGray => new Color(unchecked((int)0xFF444444));
+		public static Color Gray => new Color(unchecked((int)0xFF888888));
+		public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
+		public static Color Red => new Color(unchecked((int)0xFFFF0000));
+		public static Color Green => new Color(unchecked((int)0xFF00FF00));
+		public static Color Orange => new Color(unchecked((int)0xFFFFA500));
+		public static Color Transparent => new Color(0);
+
+		/// <summary>Parses #RRGGBB or #AARRGGBB.</summary>
+		public static Color ParseColor(string colorString)
+		{
+			var hex = colorString.TrimStart('#');
+			var value = Convert.ToUInt32(hex, 16);
+			if (hex.Length == 6) value |= 0xFF000000;
+			return new Color(unchecked((int)value));
+		}
+
+		public int ToArgb() => _argb;
+
+		public static implicit operator int(Color color) => color._argb;
+
+		public override string ToString() => "#" + ((uint)_argb).ToString("X8");
+	}
+
+	public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3 }
+
+	public class Typeface : Java.Lang.Object
+	{
+		public static Typeface Default { get; internal set; } = new Typeface();
+		public static Typeface Serif { get; internal set; } = new Typeface();
+		public static Typeface SansSerif { get; internal set; } = new Typeface();
+		public static Typeface Monospace { get; internal set; } = new Typeface();
+
+		public string Source { get; private set; }
+
+		/// <summary>Reads the font from the app's assets (fails when it is not there, as on Android).</summary>
+		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
+		{
+			using (mgr.Open(path)) { }
+			return new Typeface { Source = path };
+		}
+
+		public static Typeface Create(Typeface family, TypefaceStyle style) => family;
+	}
+}
+
+namespace Android.Graphics.Drawables
+{
+	public class Drawable : Java.Lang.Object { }
+
+	public class ColorDrawable : Drawable
+	{
+		public ColorDrawable(Color color) { Color = color; }
+
+		public Color Color { get; set; }
+	}
+
+	/// <summary>A &lt;shape&gt; drawable.</summary>
+	public class GradientDrawable : Drawable
+	{
+		public int Color { get; private set; }
+
+		public void SetColor(int argb) => Color = argb;
+		public void SetStroke(int width, int color) { }
+		public void SetCornerRadius(float radius) { }
+	}
+}
+
+namespace Android.Media
+{
+	public enum AudioContentType { Unknown = 0, Speech = 1, Music = 2, Movie = 3, Sonification = 4 }
+	public enum AudioUsageKind { Unknown = 0, Media = 1, Notification = 5, NotificationCommunicationDelayed = 9 }
+	public enum Stream { Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+	[Flags] public enum AudioFlags { None = 0 }
+	public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4 }
+
+	public class AudioAttributes : Java.Lang.Object
+	{
+		public class Builder : Java.Lang.Object
+		{
+			public Builder SetContentType(AudioContentType contentType) => this;
+			public Builder SetUsage(AudioUsageKind usage) => this;
+			public Builder SetLegacyStreamType(Stream streamType) => this;
+			public Builder SetFlags(AudioFlags flags) => this;
+			public AudioAttributes Build() => new AudioAttributes();
+		}
+	}
+
+	public static class RingtoneManager
+	{
+		public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/" + type.ToString().ToLowerInvariant());
+	}
+}
+
+namespace Android.Animation
+{
+	public class ValueAnimator : Java.Lang.Object
+	{
+		int _end;
+
+		public static ValueAnimator OfInt(params int[] values) => new ValueAnimator { _end = values[values.Length - 1], AnimatedValue = values[0] };
+
+		public Java.Lang.Object AnimatedValue { get; private set; }
+
+		public event EventHandler<AnimatorUpdateEventArgs> Update;
+
+		/// <summary>No frames on a console: the animation jumps to its end value.</summary>
+		public void Start()
+		{
+			AnimatedValue = _end;
+			Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+		}
+
+		public class AnimatorUpdateEventArgs : EventArgs
+		{
+			public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
+
+			public ValueAnimator Animation { get; private set; }
+		}
+	}
+}
+
+namespace Android.Util
+{
+	public static class Log
+	{
+		public static int Debug(string tag, string msg) => 0;
+		public static int Info(string tag, string msg) => 0;
+		public static int Warn(string tag, string msg) { Console.Error.WriteLine($"W/{tag}: {msg}"); return 0; }
+		public static int Error(string tag, string msg) { Console.Error.WriteLine($"E/{tag}: {msg}"); return 0; }
+	}
+}
