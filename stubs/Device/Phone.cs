@@ -152,7 +152,10 @@ namespace Device
 			if (row != null && target is AdapterView list)
 			{
 				if (!list.Enabled) { Note(id + " is disabled"); return; }
+				// A row view with its own click handler takes the tap itself, as on Android.
+				var rowView = row < list.Rows.Count && !(list is Spinner) ? list.Rows[row.Value] : null;
 				var done = longTap ? list.PerformItemLongClick(row.Value)
+					: rowView != null && rowView.Clickable ? rowView.PerformClick()
 					: list is ExpandableListView expandable ? expandable.PerformGroupClick(row.Value)
 					: list.PerformItemClick(row.Value);
 				if (!done) Note($"row {row} of {id} takes no tap");
@@ -250,7 +253,7 @@ namespace Device
 			else if (top == null) s.AppendLine("[no activity]");
 			else
 			{
-				s.AppendLine($"[{top.GetType().Name}]" + (Environment.GetEnvironmentVariable("DEVICE_STACK") == null ? "" : " " + string.Join(" > ", Os.Stack.Select(a => a.GetType().Name + (a.IsFinishing ? "!" : "")))));
+				s.AppendLine($"[{top.GetType().Name}]");
 				if (top is PreferenceActivity settings)
 					foreach (var p in settings.Preferences)
 						s.AppendLine($"  {p.Kind} {p.Key} \"{p.Title}\" = {p.Value}");
@@ -273,8 +276,9 @@ namespace Device
 			switch (dialog)
 			{
 				case DatePickerDialog date:
-					var min = date.DatePicker.MinDate == long.MinValue ? "" : " (from " + DateTimeOffset.FromUnixTimeMilliseconds(date.DatePicker.MinDate).ToLocalTime().ToString("yyyy-MM-dd") + ")";
-					s.AppendLine($"  date picker: {date.DatePicker.Year:0000}-{date.DatePicker.Month + 1:00}-{date.DatePicker.DayOfMonth:00}{min}");
+					var min = date.DatePicker.MinDate == long.MinValue ? "" : " from " + DateTimeOffset.FromUnixTimeMilliseconds(date.DatePicker.MinDate).ToLocalTime().ToString("yyyy-MM-dd");
+					var max = date.DatePicker.MaxDate == long.MaxValue ? "" : " until " + DateTimeOffset.FromUnixTimeMilliseconds(date.DatePicker.MaxDate).ToLocalTime().ToString("yyyy-MM-dd");
+					s.AppendLine($"  date picker: {date.DatePicker.Year:0000}-{date.DatePicker.Month + 1:00}-{date.DatePicker.DayOfMonth:00}{min}{max}");
 					return;
 				case TimePickerDialog time:
 					s.AppendLine($"  time picker: {time.TimePicker.Hour:00}:{time.TimePicker.Minute:00}");
@@ -320,7 +324,9 @@ namespace Device
 					var rows = list.Rows;
 					for (int i = 0; i < rows.Count; i++)
 					{
-						s.AppendLine($"{indent}row {i}{(list is Spinner sp && sp.SelectedItemPosition == i ? " *" : "")}");
+						// A row that is one text view without an id (as an ArrayAdapter's item) shows its text.
+						var text = rows[i] is TextView t && Os.IdName(t.Id) == null ? $" \"{t.Text}\"" : "";
+						s.AppendLine($"{indent}row {i}{(list is Spinner sp && sp.SelectedItemPosition == i ? " *" : "")}{text}");
 						Describe(rows[i], s, indent + "  ");
 					}
 					if (list is ListView listView)

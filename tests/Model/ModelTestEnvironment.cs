@@ -6,7 +6,7 @@ using System.Text;
 using DalvoLio.WMS.Publication.Mobile.Model;
 using DalvoLio.WMS.Publication.Mobile.Model.Networking.Authentication;
 using Xamarin.Auth;
-using Xamarin.Forms;
+using DalvoLio.WMS.Publication.Mobile.UI.Android.Helpers;
 using Xunit;
 
 // The phone's preferences, account store and the static Mapper are shared by the whole process.
@@ -15,16 +15,14 @@ using Xunit;
 namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 {
     /// <summary>
-    /// What the app's start-up provides to the model (Forms, an account store, the maps), done once,
+    /// The app's start-up (Forms, its DependencyService implementations, the maps), done once,
     /// and the signed-in employee the view models read.
     /// </summary>
     internal static class ModelTestEnvironment
     {
         private static readonly Lazy<bool> Started = new Lazy<bool>(() =>
         {
-            Forms.Init(Android.App.Application.Context, null);
-            DependencyService.Register<IAccountStore, TestAccountStore>();
-            AutoMapperConfig.RegisterMappings();
+            AppConfiguration.Setup(Android.App.Application.Context, null);
             return true;
         });
 
@@ -60,17 +58,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return $"http://127.0.0.1:{port}/publication";
-        }
-
-        private class TestAccountStore : IAccountStore
-        {
-            private readonly AccountStore _store = AccountStore.Create();
-
-            public void Save(Account account, string serviceId) => _store.Save(account, serviceId);
-
-            public void Delete(Account account, string serviceId) => _store.Delete(account, serviceId);
-
-            public IEnumerable<Account> GetAccounts(string serviceId) => _store.FindAccountsForService(serviceId);
         }
     }
 }

@@ -28,8 +28,6 @@ namespace AndroidX.Fragment.App
 		public FragmentActivity Activity => (FragmentActivity)HostActivity;
 
 		public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
-
-		public FragmentActivity RequireActivity() => Activity ?? throw new InvalidOperationException("Fragment not attached.");
 	}
 
 	public class FragmentManager : Java.Lang.Object
@@ -40,9 +38,6 @@ namespace AndroidX.Fragment.App
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(Host);
 
-		public Fragment FindFragmentByTag(string tag) => Host.FindByTag(tag) as Fragment;
-
-		public Fragment FindFragmentById(int id) => Host.FindById(id) as Fragment;
 	}
 
 	public class FragmentTransaction : Java.Lang.Object
@@ -54,14 +49,9 @@ namespace AndroidX.Fragment.App
 
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { _operations.Add(() => _host.Add(containerViewId, fragment, tag)); return this; }
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { _operations.Add(() => _host.Replace(containerViewId, fragment, tag)); return this; }
-		public FragmentTransaction Remove(Fragment fragment) { _operations.Add(() => _host.Remove(fragment)); return this; }
 		public FragmentTransaction Detach(Fragment fragment) { _operations.Add(() => _host.Detach(fragment)); return this; }
 		public FragmentTransaction Attach(Fragment fragment) { _operations.Add(() => _host.Attach(fragment)); return this; }
-		public FragmentTransaction AddToBackStack(string name) => this;
 		public int Commit() { _host.Commit(_operations); return 0; }
-		public int CommitAllowingStateLoss() => Commit();
 	}
 
 	public class FragmentTabHost : TabHost
@@ -153,9 +143,6 @@ namespace Android.Widget
 		public TabWidget TabWidget { get; private set; }
 		public List<TabSpec> Tabs { get; } = new List<TabSpec>();
 		public int CurrentTab { get => _current; set => SetCurrentTab(value); }
-		public string CurrentTabTag => _current >= 0 ? Tabs[_current].Tag : null;
-
-		public event EventHandler<TabChangeEventArgs> TabChanged;
 
 		public TabSpec NewTabSpec(string tag) => new TabSpec(tag);
 
@@ -172,7 +159,6 @@ namespace Android.Widget
 			var previous = _current;
 			_current = index;
 			OnTabChanged(previous, index);
-			TabChanged?.Invoke(this, new TabChangeEventArgs(Tabs[index].Tag));
 		}
 
 		public void SetCurrentTabByTag(string tag) => SetCurrentTab(Tabs.FindIndex(t => t.Tag == tag));
@@ -187,15 +173,6 @@ namespace Android.Widget
 			internal View Indicator { get; private set; }
 
 			public TabSpec SetIndicator(View view) { Indicator = view; return this; }
-			public TabSpec SetIndicator(string label) { Indicator = null; Label = label; return this; }
-			internal string Label { get; private set; }
-		}
-
-		public class TabChangeEventArgs : EventArgs
-		{
-			public TabChangeEventArgs(string tabId) { TabId = tabId; }
-
-			public string TabId { get; private set; }
 		}
 	}
 }

@@ -31,10 +31,7 @@ namespace Android.App
 
 		public Intent Intent { get; set; }
 		public bool IsFinishing { get; internal set; }
-		public bool IsDestroyed => State == States.Destroyed;
 		public ScreenOrientation RequestedOrientation { get; set; }
-		public string Title { get; set; }
-		public Window Window { get; } = new Window();
 		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 		public FragmentManager FragmentManager => _fragmentManager ??= new FragmentManager(Fragments);
 		internal Android.Phone.FragmentHost Fragments => _fragments ??= new Android.Phone.FragmentHost(this);
@@ -87,8 +84,6 @@ namespace Android.App
 
 		public void StartActivityForResult(Intent intent, int requestCode) => Android.Phone.Os.StartActivity(this, intent, requestCode);
 
-		public void StartActivityForResult(Type type, int requestCode) => StartActivityForResult(new Intent(this, type), requestCode);
-
 		public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
 		public void SetResult(Result resultCode, Intent data)
@@ -103,20 +98,7 @@ namespace Android.App
 			IsFinishing = true;
 			Android.Phone.Os.Finish(this);
 		}
-
-		public void RunOnUiThread(Action action) => Android.Phone.UiThread.Instance.Post(_ => action(), null);
 	}
-
-	public class Window : Java.Lang.Object
-	{
-		public void SetSoftInputMode(Android.Views.SoftInput mode) { }
-	}
-}
-
-namespace Android.Views
-{
-	[Flags]
-	public enum SoftInput { StateHidden = 2, AdjustResize = 16 }
 }
 
 namespace Android.Content.PM
@@ -124,7 +106,4 @@ namespace Android.Content.PM
 	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
 
 	public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
-
-	[Flags]
-	public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 }

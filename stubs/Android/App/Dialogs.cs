@@ -33,13 +33,11 @@ namespace Android.App
 		public string Title { get; protected set; }
 		public View View { get; protected set; }
 
-		public event EventHandler DismissEvent;
-		public event EventHandler CancelEvent;
+		internal event EventHandler DismissEvent;
 
 		public void SetTitle(string title) => Title = title;
 		public void SetTitle(int titleId) => Title = Context.Resources.GetString(titleId);
 		public void SetCancelable(bool cancelable) => Cancelable = cancelable;
-		public void SetCanceledOnTouchOutside(bool cancel) { }
 		public void SetContentView(View view) => View = view;
 
 		public virtual void Show()
@@ -63,11 +61,7 @@ namespace Android.App
 			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
 
-		public void Cancel()
-		{
-			CancelEvent?.Invoke(this, EventArgs.Empty);
-			Dismiss();
-		}
+		public void Cancel() => Dismiss();
 	}
 
 	public class AlertDialog : Dialog
@@ -103,35 +97,19 @@ namespace Android.App
 
 			public Builder(Context context) { _context = context; }
 
-			public Builder(Context context, int themeResId) : this(context) { }
-
 			Builder With(Action<AlertDialog> action) { _setup.Add(action); return this; }
-			string Text(int resId) => _context.Resources.GetString(resId);
 
 			public Builder SetTitle(string title) => With(d => d.SetTitle(title));
-			public Builder SetTitle(int titleId) => SetTitle(Text(titleId));
 			public Builder SetMessage(string message) => With(d => d.SetMessage(message));
-			public Builder SetMessage(int messageId) => SetMessage(Text(messageId));
 			public Builder SetView(View view) => With(d => d.SetView(view));
 			public Builder SetCancelable(bool cancelable) => With(d => d.SetCancelable(cancelable));
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Positive, text, handler));
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Negative, text, handler));
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Neutral, text, handler));
-			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
 
 			public AlertDialog Create()
 			{
 				var dialog = new AlertDialog(_context);
 				_setup.ForEach(s => s(dialog));
-				return dialog;
-			}
-
-			public AlertDialog Show()
-			{
-				var dialog = Create();
-				dialog.Show();
 				return dialog;
 			}
 		}
@@ -140,8 +118,6 @@ namespace Android.App
 	public class ProgressDialog : AlertDialog
 	{
 		public ProgressDialog(Context context) : base(context) { }
-
-		public bool Indeterminate { get; set; }
 
 		public override void Show()
 		{
@@ -154,7 +130,7 @@ namespace Android.App
 
 		public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
 		{
-			var dialog = new ProgressDialog(context) { Indeterminate = indeterminate };
+			var dialog = new ProgressDialog(context);
 			dialog.SetTitle(title);
 			dialog.SetMessage(message);
 			dialog.SetCancelable(cancelable);
@@ -172,28 +148,11 @@ namespace Android.App
 			_listener = listener;
 			DatePicker = new DatePicker(context);
 			DatePicker.UpdateDate(year, monthOfYear, dayOfMonth);
-			SetButton((int)DialogButtonType.Positive, "OK", (s, e) =>
-			{
-				_listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth);
-				DateSet?.Invoke(this, new DateSetEventArgs(DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
-			});
+			SetButton((int)DialogButtonType.Positive, "OK", (s, e) => _listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
 			SetButton((int)DialogButtonType.Negative, "Cancel", null);
 		}
 
-		public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int monthOfYear, int dayOfMonth) : this(context, 0, listener, year, monthOfYear, dayOfMonth) { }
-
-		public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : this(context, 0, (IOnDateSetListener)null, year, monthOfYear, dayOfMonth)
-		{
-			DateSet += callBack;
-		}
-
-		public DatePickerDialog(Context context, int themeResId, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : this(context, callBack, year, monthOfYear, dayOfMonth) { }
-
 		public DatePicker DatePicker { get; private set; }
-
-		public event EventHandler<DateSetEventArgs> DateSet;
-
-		public void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
 
 		/// <summary>The user picks a date and confirms (false when it lies before MinDate or after MaxDate).</summary>
 		public bool Pick(DateTime date)
@@ -209,16 +168,6 @@ namespace Android.App
 		{
 			void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
 		}
-
-		public class DateSetEventArgs : EventArgs
-		{
-			public DateSetEventArgs(int year, int monthOfYear, int dayOfMonth) { Year = year; MonthOfYear = monthOfYear; DayOfMonth = dayOfMonth; }
-
-			public int Year { get; private set; }
-			public int MonthOfYear { get; private set; }
-			public int DayOfMonth { get; private set; }
-			public DateTime Date => new DateTime(Year, MonthOfYear + 1, DayOfMonth);
-		}
 	}
 
 	public class TimePickerDialog : AlertDialog
@@ -229,47 +178,23 @@ namespace Android.App
 		{
 			_listener = listener;
 			TimePicker = new TimePicker(context) { Hour = hourOfDay, Minute = minute };
-			SetButton((int)DialogButtonType.Positive, "OK", (s, e) =>
-			{
-				_listener?.OnTimeSet(TimePicker, TimePicker.Hour, TimePicker.Minute);
-				TimeSet?.Invoke(this, new TimeSetEventArgs(TimePicker.Hour, TimePicker.Minute));
-			});
+			SetButton((int)DialogButtonType.Positive, "OK", (s, e) => _listener?.OnTimeSet(TimePicker, TimePicker.Hour, TimePicker.Minute));
 			SetButton((int)DialogButtonType.Negative, "Cancel", null);
 		}
 
-		public TimePickerDialog(Context context, IOnTimeSetListener listener, int hourOfDay, int minute, bool is24HourView) : this(context, 0, listener, hourOfDay, minute, is24HourView) { }
-
-		public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : this(context, 0, (IOnTimeSetListener)null, hourOfDay, minute, is24HourView)
-		{
-			TimeSet += callBack;
-		}
-
-		public TimePickerDialog(Context context, int themeResId, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : this(context, callBack, hourOfDay, minute, is24HourView) { }
-
 		public TimePicker TimePicker { get; private set; }
-
-		public event EventHandler<TimeSetEventArgs> TimeSet;
-
-		public void UpdateTime(int hourOfDay, int minute) { TimePicker.Hour = hourOfDay; TimePicker.Minute = minute; }
 
 		/// <summary>The user picks a time and confirms.</summary>
 		public void Pick(int hourOfDay, int minute)
 		{
-			UpdateTime(hourOfDay, minute);
+			TimePicker.Hour = hourOfDay;
+			TimePicker.Minute = minute;
 			PerformButton(DialogButtonType.Positive);
 		}
 
 		public interface IOnTimeSetListener
 		{
 			void OnTimeSet(TimePicker view, int hourOfDay, int minute);
-		}
-
-		public class TimeSetEventArgs : EventArgs
-		{
-			public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
-
-			public int HourOfDay { get; private set; }
-			public int Minute { get; private set; }
 		}
 	}
 }

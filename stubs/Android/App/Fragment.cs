@@ -51,11 +51,6 @@ namespace Android.App
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(_host);
 
-		public Fragment FindFragmentByTag(string tag) => _host.FindByTag(tag) as Fragment;
-
-		public Fragment FindFragmentById(int id) => _host.FindById(id) as Fragment;
-
-		public bool ExecutePendingTransactions() { _host.ExecutePending(); return true; }
 	}
 
 	public class FragmentTransaction : Java.Lang.Object
@@ -68,11 +63,6 @@ namespace Android.App
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { _operations.Add(() => _host.Add(containerViewId, fragment, tag)); return this; }
 		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { _operations.Add(() => _host.Replace(containerViewId, fragment, tag)); return this; }
-		public FragmentTransaction Remove(Fragment fragment) { _operations.Add(() => _host.Remove(fragment)); return this; }
-		public FragmentTransaction AddToBackStack(string name) => this;
 		public int Commit() { _host.Commit(_operations); return 0; }
-		public int CommitAllowingStateLoss() => Commit();
 	}
 }

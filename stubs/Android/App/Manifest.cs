@@ -18,7 +18,6 @@ namespace Android.App
 		public bool Exported { get; set; }
 		public LaunchMode LaunchMode { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
-		public ConfigChanges ConfigurationChanges { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -46,15 +45,5 @@ namespace Android.App
 		public string Name { get; set; }
 		public bool Exported { get; set; }
 		public bool Enabled { get; set; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
-	public sealed class MetaDataAttribute : Attribute
-	{
-		public MetaDataAttribute(string name) { Name = name; }
-
-		public string Name { get; private set; }
-		public string Value { get; set; }
-		public string Resource { get; set; }
 	}
 }

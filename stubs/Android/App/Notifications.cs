@@ -8,8 +8,6 @@ namespace Android.App
 {
 	public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
 
-	public enum NotificationPriority { Min = -2, Low = -1, Default = 0, High = 1, Max = 2 }
-
 	public class NotificationChannel : Java.Lang.Object
 	{
 		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
@@ -17,7 +15,6 @@ namespace Android.App
 		public string Id { get; private set; }
 		public string Name { get; private set; }
 		public NotificationImportance Importance { get; private set; }
-		public string Description { get; set; }
 		public int LightColor { get; set; }
 		public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
 		public void SetVibrationPattern(long[] pattern) { }
@@ -62,15 +59,11 @@ namespace Android.App
 
 			public Builder(Context context, string channelId) { _notification.ChannelId = channelId; }
 
-			public Builder(Context context) { }
-
 			public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
 			public Builder SetContentText(string text) { _notification.Text = text; return this; }
 			public Builder SetSmallIcon(int icon) => this;
 			public Builder SetAutoCancel(bool autoCancel) { _notification.AutoCancel = autoCancel; return this; }
 			public Builder SetContentIntent(PendingIntent intent) { _notification.ContentIntent = intent; return this; }
-			public Builder SetPriority(int priority) => this;
-			public Builder SetChannelId(string channelId) { _notification.ChannelId = channelId; return this; }
 			public Notification Build() => _notification;
 		}
 	}

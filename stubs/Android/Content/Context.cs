@@ -69,8 +69,6 @@ namespace Android.Content.Res
 
 		public string GetString(int id) => Android.Phone.Layouts.GetString(id);
 
-		public string GetString(int id, params Java.Lang.Object[] formatArgs) => GetString(id);
-
 		public string[] GetStringArray(int id) => Android.Phone.Layouts.GetStringArray(Android.Phone.Os.ResourceName("Array", id));
 
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Android.Phone.Layouts.GetDrawable(Android.Phone.Os.ResourceName("Drawable", id));

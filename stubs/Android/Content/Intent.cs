@@ -28,7 +28,6 @@ namespace Android.Content
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
 		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraIntent = "android.intent.extra.INTENT";
-		public const string ExtraTitle = "android.intent.extra.TITLE";
 
 		public Intent() { }
 
@@ -64,18 +63,13 @@ namespace Android.Content
 
 		public Intent PutExtra(string name, string value) { ExtrasMap[name] = value; return this; }
 		public Intent PutExtra(string name, string[] value) { ExtrasMap[name] = value; return this; }
-		public Intent PutExtra(string name, int value) { ExtrasMap[name] = value; return this; }
-		public Intent PutExtra(string name, bool value) { ExtrasMap[name] = value; return this; }
 		public Intent PutExtra(string name, Intent value) { ExtrasMap[name] = value; return this; }
 
 		public bool HasExtra(string name) => ExtrasMap.ContainsKey(name);
 		public string GetStringExtra(string name) => ExtrasMap.TryGetValue(name, out var value) ? value as string : null;
-		public string[] GetStringArrayExtra(string name) => ExtrasMap.TryGetValue(name, out var value) ? value as string[] : null;
-		public int GetIntExtra(string name, int defaultValue) => ExtrasMap.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
-		public bool GetBooleanExtra(string name, bool defaultValue) => ExtrasMap.TryGetValue(name, out var value) && value is bool b ? b : defaultValue;
 
 		public static Intent CreateChooser(Intent target, string title) =>
-			new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
+			new Intent(ActionChooser).PutExtra(ExtraIntent, target);
 	}
 }
 

@@ -20,13 +20,8 @@ namespace Android.Graphics
 		public byte B => (byte)_argb;
 
 		public static Color Black => new Color(unchecked((int)0xFF000000));
-		public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 		public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-		public static Color Gray => new Color(unchecked((int)0xFF888888));
 		public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
-		public static Color Red => new Color(unchecked((int)0xFFFF0000));
-		public static Color Green => new Color(unchecked((int)0xFF00FF00));
-		public static Color Orange => new Color(unchecked((int)0xFFFFA500));
 		public static Color Transparent => new Color(0);
 
 		/// <summary>Parses #RRGGBB or #AARRGGBB.</summary>
@@ -45,25 +40,18 @@ namespace Android.Graphics
 		public override string ToString() => "#" + ((uint)_argb).ToString("X8");
 	}
 
-	public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3 }
-
 	public class Typeface : Java.Lang.Object
 	{
-		public static Typeface Default { get; internal set; } = new Typeface();
+		/// <summary>The family that the app's TypeFaceHelper replaces (Java field SERIF).</summary>
 		public static Typeface Serif { get; internal set; } = new Typeface();
-		public static Typeface SansSerif { get; internal set; } = new Typeface();
-		public static Typeface Monospace { get; internal set; } = new Typeface();
-
-		public string Source { get; private set; }
 
 		/// <summary>Reads the font from the app's assets (fails when it is not there, as on Android).</summary>
 		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
 		{
 			using (mgr.Open(path)) { }
-			return new Typeface { Source = path };
+			return new Typeface();
 		}
 
-		public static Typeface Create(Typeface family, TypefaceStyle style) => family;
 	}
 }
 
@@ -84,8 +72,6 @@ namespace Android.Graphics.Drawables
 		public int Color { get; private set; }
 
 		public void SetColor(int argb) => Color = argb;
-		public void SetStroke(int width, int color) { }
-		public void SetCornerRadius(float radius) { }
 	}
 }
 

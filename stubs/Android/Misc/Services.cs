@@ -27,7 +27,6 @@ namespace Android.Gms.Common
 
 		public static GoogleApiAvailability Instance { get; } = new GoogleApiAvailability();
 
-		public int IsGooglePlayServicesAvailable(Context context) => Success;
 		public bool IsUserResolvableError(int errorCode) => errorCode != Success;
 		public string GetErrorString(int errorCode) => "error " + errorCode;
 	}

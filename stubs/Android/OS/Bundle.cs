@@ -11,10 +11,7 @@ namespace Android.OS
 
 		internal Bundle(IDictionary<string, object> map) { Map = new Dictionary<string, object>(map); }
 
-		public bool ContainsKey(string key) => Map.ContainsKey(key);
 		public string GetString(string key) => Map.TryGetValue(key, out var value) ? value as string : null;
-		public void PutString(string key, string value) => Map[key] = value;
-		public ICollection<string> KeySet() => Map.Keys;
 	}
 
 	public enum BuildVersionCodes { M = 23, N = 24, O = 26, P = 28, Q = 29 }
@@ -22,7 +19,6 @@ namespace Android.OS
 	public static class Build
 	{
 		public static string Model => "Console phone";
-		public static string Manufacturer => "stubs";
 
 		public static class VERSION
 		{

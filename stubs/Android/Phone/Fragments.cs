@@ -27,16 +27,12 @@ namespace Android.Phone
 
 		public string Tag { get; internal set; }
 		public View View { get; private set; }
-		public Bundle Arguments { get; set; }
-		public bool IsAdded => Host != null && State != States.Destroyed && !Detached;
 		public Android.Content.Context Context => HostActivity;
 		public Android.Content.Res.Resources Resources => HostActivity.Resources;
 		public string GetString(int resId) => Resources.GetString(resId);
 
-		public virtual void OnAttach(Android.Content.Context context) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
 		public virtual void OnActivityCreated(Bundle savedInstanceState) { }
 		public virtual void OnStart() { }
 		public virtual void OnResume() { }
@@ -44,7 +40,6 @@ namespace Android.Phone
 		public virtual void OnStop() { }
 		public virtual void OnDestroyView() { }
 		public virtual void OnDestroy() { }
-		public virtual void OnDetach() { }
 		public virtual void OnActivityResult(int requestCode, Result resultCode, Android.Content.Intent data) { }
 
 		public void StartActivity(Android.Content.Intent intent) => Os.StartActivity(HostActivity, intent, -1);
@@ -60,7 +55,6 @@ namespace Android.Phone
 				switch (State)
 				{
 					case States.New:
-						OnAttach(HostActivity);
 						OnCreate(null);
 						State = States.Created;
 						break;
@@ -68,7 +62,6 @@ namespace Android.Phone
 						var container = ContainerId == 0 ? null : HostActivity.FindViewById(ContainerId) as ViewGroup;
 						View = OnCreateView(LayoutInflater.From(HostActivity), container, null);
 						if (View != null && container != null) container.AddView(View);
-						if (View != null) OnViewCreated(View, null);
 						OnActivityCreated(null);
 						State = States.ViewCreated;
 						break;
@@ -93,7 +86,6 @@ namespace Android.Phone
 			if (target == States.Destroyed && State == States.Created)
 			{
 				OnDestroy();
-				OnDetach();
 			}
 			if (target == States.Destroyed) State = States.Destroyed;
 		}
@@ -163,19 +155,9 @@ namespace Android.Phone
 			Added.Remove(fragment);
 		}
 
-		public void Replace(int containerId, HostedFragment fragment, string tag)
-		{
-			foreach (var old in Added.Where(f => f.ContainerId == containerId).ToList()) Remove(old);
-			Add(containerId, fragment, tag);
-		}
-
 		public void Detach(HostedFragment fragment) { fragment.Detached = true; fragment.MoveTo(HostedFragment.States.Created); }
 
 		public void Attach(HostedFragment fragment) => fragment.Detached = false;
-
-		public HostedFragment FindByTag(string tag) => Added.FirstOrDefault(f => f.Tag == tag);
-
-		public HostedFragment FindById(int id) => Added.FirstOrDefault(f => f.ContainerId == id);
 	}
 }
 

@@ -122,7 +122,6 @@ namespace Android.Phone
 			if (view is TextView textView)
 			{
 				if ((string)element.Attribute(AndroidNs + "text") is string text) textView.Text = ResolveText(text);
-				if ((string)element.Attribute(AndroidNs + "hint") is string hint) textView.Hint = ResolveText(hint);
 			}
 			if (view is CompoundButton button && (string)element.Attribute(AndroidNs + "checked") == "true") button.Checked = true;
 			return view;

@@ -266,7 +266,7 @@ namespace Android.Phone
 			}
 			else if (intent.Action == Intent.ActionSend || intent.Data?.Scheme == "mailto")
 			{
-				var to = intent.GetStringArrayExtra(Intent.ExtraEmail) ?? new[] { intent.Data?.ToString().Substring(7) };
+				var to = intent.ExtrasMap.TryGetValue(Intent.ExtraEmail, out var mails) ? (string[])mails : new[] { intent.Data?.ToString().Substring(7) };
 				SendToBackground("mail app");
 				Events.Add($"mail app: new mail to {string.Join(", ", to)}\nsubject: {intent.GetStringExtra(Intent.ExtraSubject)}\n{intent.GetStringExtra(Intent.ExtraText)}");
 			}
@@ -310,15 +310,15 @@ namespace Android.Phone
 								StartActivity(Application.Context, new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri.OriginalString)), -1);
 								return;
 							}
-							line = $"browser: {uri} ({(int)response.StatusCode}) {response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult()}";
+							line = $"browser: {Cut(uri.ToString())} ({(int)response.StatusCode}) {Cut(response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult())}";
 						}
 					}
 					catch (HttpRequestException e)
 					{
-						line = $"browser: {uri} cannot be reached ({e.Message})";
+						line = $"browser: {Cut(uri.ToString())} cannot be reached ({e.Message})";
 					}
 					Outside = "browser: " + uri;
-					Events.Add(Cut(line));
+					Events.Add(line);
 					return;
 				}
 				Outside = "browser: " + uri;

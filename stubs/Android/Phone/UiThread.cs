@@ -37,7 +37,7 @@ namespace Android.Phone
 			_queue.Add(() => { });
 		}
 
-		/// <summary>Runs the action on this thread, then the posted work until none is queued and no async
+		/// <summary>Runs the work posted meanwhile, the action on this thread, then the posted work until none is queued and no async
 		/// void operation is outstanding (or the timeout passes). The first exception ends the run.</summary>
 		public void Run(Action action, TimeSpan timeout)
 		{
@@ -45,6 +45,7 @@ namespace Android.Phone
 			SetSynchronizationContext(this);
 			try
 			{
+				while (_queue.TryTake(out var pending)) pending();
 				action();
 				var deadline = DateTime.UtcNow + timeout;
 				while (true)

@@ -49,16 +49,8 @@ namespace Android.Widget
 
 		public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects) { }
 
-		public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<T>()) { }
-
-		public Context Context => _context;
 		public override int Count => _objects.Count;
 		public override T this[int position] => _objects[position];
-		public T GetItem(int position) => _objects[position];
-		public int GetPosition(T item) => _objects.IndexOf(item);
-		public void Add(T item) { _objects.Add(item); NotifyDataSetChanged(); }
-		public void AddAll(IEnumerable<T> items) { _objects.AddRange(items); NotifyDataSetChanged(); }
-		public void Clear() { _objects.Clear(); NotifyDataSetChanged(); }
 		public override long GetItemId(int position) => position;
 
 		/// <summary>Inflates the item layout and puts the item's text in its TextView.</summary>
@@ -225,9 +217,9 @@ namespace Android.Widget
 
 		public new View GetChildAt(int index) => index >= 0 && index < Rows.Count ? Rows[index] : null;
 
-		public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
+		bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
 
-		public bool ExpandGroup(int groupPosition)
+		bool ExpandGroup(int groupPosition)
 		{
 			if (!_expanded.Add(groupPosition)) return false;
 			Invalidate();
@@ -278,8 +270,6 @@ namespace Android.Widget
 		}
 
 		public int SelectedItemPosition => _selected;
-
-		public View SelectedView => _selected >= 0 && _selected < Rows.Count ? Rows[_selected] : null;
 
 		public override IReadOnlyList<View> Rows => _rows ??= _adapter == null
 			? new List<View>()

@@ -28,7 +28,6 @@ namespace Android.Widget
 			}
 		}
 
-		public string Hint { get; set; }
 		public Color CurrentTextColor { get; private set; } = Color.Black;
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 
@@ -38,7 +37,6 @@ namespace Android.Widget
 		public void SetText(int resId) => Text = Resources.GetString(resId);
 		public void SetTextColor(Color color) => CurrentTextColor = color;
 		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
-		public void SetTypeface(Typeface typeface, TypefaceStyle style) { }
 	}
 
 	public class EditText : TextView
@@ -86,8 +84,6 @@ namespace Android.Widget
 
 	public class Switch : CompoundButton { public Switch(Context context) : base(context) { } }
 
-	public class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
-
 	public class ImageView : View
 	{
 		public ImageView(Context context) : base(context) { }
@@ -95,7 +91,6 @@ namespace Android.Widget
 		public int ImageResource { get; private set; }
 
 		public void SetImageResource(int resId) => ImageResource = resId;
-		public void SetImageDrawable(Drawable drawable) { }
 	}
 
 	public class ImageButton : ImageView
@@ -105,8 +100,6 @@ namespace Android.Widget
 		protected override bool DefaultClickable => true;
 	}
 
-	public class ProgressBar : View { public ProgressBar(Context context) : base(context) { } }
-
 	public class FrameLayout : ViewGroup { public FrameLayout(Context context) : base(context) { } }
 
 	public class LinearLayout : ViewGroup { public LinearLayout(Context context) : base(context) { } }
@@ -115,9 +108,6 @@ namespace Android.Widget
 
 	public class ScrollView : FrameLayout { public ScrollView(Context context) : base(context) { } }
 
-	public class TableLayout : LinearLayout { public TableLayout(Context context) : base(context) { } }
-
-	public class TableRow : LinearLayout { public TableRow(Context context) : base(context) { } }
 
 	public enum ToastLength { Short = 0, Long = 1 }
 
@@ -128,8 +118,6 @@ namespace Android.Widget
 		Toast(string text) { _text = text; }
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
-
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.Resources.GetString(resId));
 
 		public void Show() => Android.Phone.Os.Toasts.Add(_text);
 	}
@@ -146,7 +134,7 @@ namespace Android.Widget
 		public int Month { get; internal set; }
 		public int DayOfMonth { get; internal set; }
 
-		public void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+		internal void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
 	}
 
 	public class TimePicker : FrameLayout
