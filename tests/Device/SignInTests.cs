@@ -1,15 +1,8 @@
-// The server project compiles the contract types too, so the tests reference it under the alias "server".
-extern alias server;
-
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
-using server::PublicationServer;
 using Xunit;
-using Phone = global::Device.Phone;
 
 namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
 {
@@ -46,28 +39,17 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
         [InlineData("General LeaveRequest SchoolSchedule Availability WorkedHours TimeRegistration", "btn_leave btn_schoolschedule btn_availability btn_workedHours btn_time_registration")]
         public async Task SignInEnablesTheTilesOfTheSubscriptions(string subscriptions, string enabledTiles)
         {
-            var server = PublicationServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
-            var employee = server.Services.GetRequiredService<Store>().Employees[0];
-            employee.Subscriptions = subscriptions.Split(' ').Select(s => Prefix + s).ToList();
-            await server.StartAsync();
-            try
-            {
-                var phone = new Phone();
-                var start = phone.Start("RR.OverrideEnvironment=true", $"RR.IdentityEndpoint={server.Urls.First()}/identity/");
-                Assert.True(start.StartsWith("[UserLogOnActivity]"), start);
+            await using var session = await DeviceSession.StartAsync(store =>
+                store.Employees[0].Subscriptions = subscriptions.Split(' ').Select(s => Prefix + s).ToList(), signIn: false);
+            Assert.True(session.Screen.StartsWith("[UserLogOnActivity]"), session.Screen);
 
-                var dashboard = phone.Execute("tap btn_signin").Split('\n');
+            var dashboard = session.Do("tap btn_signin").Split('\n');
 
-                Assert.Equal("[DashboardActivity]", dashboard[0].Trim());
-                foreach (var tile in Tiles)
-                {
-                    var line = dashboard.Single(l => l.Contains(" " + tile + " "));
-                    Assert.True(enabledTiles.Split(' ').Contains(tile) != line.Contains("(disabled)"), line);
-                }
-            }
-            finally
+            Assert.Equal("[DashboardActivity]", dashboard[0].Trim());
+            foreach (var tile in Tiles)
             {
-                await server.StopAsync();
+                var line = dashboard.Single(l => l.Contains(" " + tile + " "));
+                Assert.True(enabledTiles.Split(' ').Contains(tile) != line.Contains("(disabled)"), line);
             }
         }
     }
