@@ -69,6 +69,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
             {
                 using (var intent = new Intent(this, typeof(MainActivity)))
                 {
+                    intent.SetData(Intent.Data);
                     StartActivity(intent);
                 }
 

@@ -10,7 +10,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule
         }
 
         /// <summary>
-        /// Copies every value of the shift being handed off.
+        /// Copies the values of the shift being handed off; once asked for, it is not replaceable again.
         /// </summary>
         public RequestedReplacementShift(Shift shift)
         {
@@ -23,7 +23,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Entities.Schedule
             DepartmentOrganizationLinkIdWorkedFor = shift.DepartmentOrganizationLinkIdWorkedFor;
             ShopOrganizationLinkIdWorkedFor = shift.ShopOrganizationLinkIdWorkedFor;
             ShopDescriptionWorkedFor = shift.ShopDescriptionWorkedFor;
-            IsReplaceable = shift.IsReplaceable;
         }
 
         public long ReplacementId { get; set; }

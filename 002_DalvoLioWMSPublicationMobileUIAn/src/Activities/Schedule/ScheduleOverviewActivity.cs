@@ -122,7 +122,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
 
             if (ViewModel.HasToNotify)
             {
-                ViewModel.HasToNotify = false;
                 var positionPeriodToNotify = ViewModel.AvailablePeriods.IndexOf(ViewModel.PeriodToNotify);
                 if (positionPeriodToNotify >= 0 && positionPeriodToNotify != e.Position)
                 {
@@ -138,6 +137,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
                 {
                     HandlePeriodToNotifyNotFound();
                 }
+                ViewModel.HasToNotify = false;
             }
             else if (ViewModel.HasDefaultPeriod)
             {
@@ -158,7 +158,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
         private void HandlePeriodToNotifyNotFound()
         {
             // Callers that want a message must call this before clearing HasToNotify; the
-            // selection handler clears it first, so that path shows nothing here.
+            // selection handler clears it after calling this.
             if (!ViewModel.HasToNotify)
             {
                 return;
@@ -300,7 +300,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
         {
             using (var intent = new Intent(this, typeof(CalendarOverviewActivity)))
             {
-                StartActivity(intent);
+                StartActivityForResult(intent, RequestCode);
             }
         }
     }
