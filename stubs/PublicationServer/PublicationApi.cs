@@ -111,7 +111,9 @@ namespace PublicationServer
             api.MapGet("/leaveBalanceIncludingDays/{shopId:long}/{employeeId:long}", (HttpRequest rq, long shopId, long employeeId) => Call(rq, store, employeeId, shopId, e =>
             {
                 // The balance stands on Monday; leave asked or granted from then on and what builds up until the year's
-                // end give the indicative balance (requested leave counts negative).
+                // end give the indicative balance (requested leave counts negative). No leave kept: no balance.
+                if (e.LeaveTasks.Count == 0)
+                    return Results.NoContent();
                 var basedOn = Store.WeekStart;
                 var tillDate = new DateTime(basedOn.Year, 12, 31);
                 var requested = e.LeaveRequests.Where(r => r.State != RequestState.Disapproved && r.DateUntil >= basedOn).Aggregate(TimeSpan.Zero, (sum, r) => sum + LeaveDuration(r, e.LeaveInDays));
