@@ -56,6 +56,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             model.StartTime = Time("20:00");
             model.EndTime = Time("22:00");
             model.AllDay = true;
+            if (kind == "Availability") model.RegistrationDay = DayOfWeek.Friday; else model.RegistrationDate = DateTime.Today.AddDays(3);
 
             model.Reset();
 
