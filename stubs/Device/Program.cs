@@ -13,7 +13,6 @@ namespace Device
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--pref" && i + 1 < args.Length) prefs.Add(args[++i]);
-				else if (args[i].StartsWith("--pref=")) prefs.Add(args[i].Substring(7));
 				else { Console.Error.WriteLine("usage: Device [--pref KEY=VALUE]..."); return 2; }
 			}
 

@@ -43,7 +43,7 @@ namespace PublicationServer
                 string token;
                 lock (store)
                     token = IssueToken(request, store, store.Find(signedIn));
-                return Results.Redirect($"{redirectUri}#access_token={token}&token_type=bearer&expires_in={store.TokenMinutes * 60}&state={Uri.EscapeDataString(request.Query["state"].ToString())}");
+                return Results.Redirect($"{redirectUri}#access_token={token}&token_type=bearer&state={Uri.EscapeDataString(request.Query["state"].ToString())}");
             });
 
             identity.MapGet("/accessTokenRenew", (HttpRequest request) => Call(request, store, null, null, employee =>
@@ -90,7 +90,7 @@ namespace PublicationServer
         }
 
         /// <summary>
-        /// As <see cref="Call"/>, with the request's JSON body (a string body may also come as plain text).
+        /// As <see cref="Call"/>, with the request's JSON body.
         /// </summary>
         public static async Task<IResult> Call<TBody>(HttpRequest request, Store store, long employeeId, long? shopId, Func<Store.Employee, TBody, object> work)
         {
@@ -101,10 +101,6 @@ namespace PublicationServer
             try
             {
                 body = JsonSerializer.Deserialize<TBody>(text, options);
-            }
-            catch (JsonException) when (typeof(TBody) == typeof(string))
-            {
-                body = (TBody)(object)text;
             }
             catch (JsonException)
             {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Xunit;
 using server::PublicationServer;
 using Phone = global::Device.Phone;
 
@@ -55,6 +56,18 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
                 Screen = Phone.Execute(command);
             }
             return Screen;
+        }
+
+        /// <summary>Asserts that the parts appear in <paramref name="text"/> in this order.</summary>
+        public static void AssertInOrder(string text, params string[] parts)
+        {
+            var at = 0;
+            foreach (var part in parts)
+            {
+                var found = text.IndexOf(part, at, StringComparison.Ordinal);
+                Assert.True(found >= 0, $"'{part}' missing after position {at} in:\n{text}");
+                at = found + part.Length;
+            }
         }
 
         public async ValueTask DisposeAsync()

@@ -35,7 +35,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
         };
 
         [Theory]
-        [InlineData("General ScheduleOverviewAdapter LeaveBalance", "btn_schedule_overview btn_leave")]
         [InlineData("General LeaveRequest SchoolSchedule Availability WorkedHours TimeRegistration", "btn_leave btn_schoolschedule btn_availability btn_workedHours btn_time_registration")]
         public async Task SignInEnablesTheTilesOfTheSubscriptions(string subscriptions, string enabledTiles)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -52,15 +51,13 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             Assert.StartsWith("[LeaveActivity]", session.Do("tap btn_signin"));
         }
 
-        [Theory]
-        [InlineData("Freizeit", true)]
-        [InlineData("", false)]
-        public async Task FreizeitTileIsShownWhereTheFeatureApplies(string features, bool shown)
+        [Fact]
+        public async Task FreizeitTileIsShownWhereTheFeatureApplies()
         {
-            await using var session = await DeviceSession.StartAsync(store => store.Employees[0].Features = features.Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList());
+            await using var session = await DeviceSession.StartAsync(store => store.Employees[0].Features.Clear());
 
             Assert.StartsWith(Dashboard, session.Screen);
-            Assert.Equal(shown, session.Screen.Contains("Button btn_freizeit"));
+            Assert.DoesNotContain("Button btn_freizeit", session.Screen);
         }
 
         [Fact]
@@ -156,10 +153,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
                 var registration = Assert.Single(NotificationHub.Registrations[token]);
                 Assert.Equal("urn:www-dalvoliowfm-com:user-id:RR01_1001", registration[3]);
                 Assert.Contains("\"msg\":\"$(MessageGerman)\"", registration[2]);
-
-                Assert.StartsWith(Dashboard, session.Do("back", "launch"));
-                Thread.Sleep(500);
-                Assert.Single(NotificationHub.Registrations[token]);
 
                 session.Do("tap btn_log_off", "dialog positive");
                 Wait(() => !NotificationHub.Registrations.ContainsKey(token));

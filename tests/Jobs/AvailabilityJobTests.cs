@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using server::DalvoLio.WMS.Publication.WebApi.Contract.Availability;
 using server::PublicationServer;
 using Xunit;
+using static DalvoLio.WMS.Publication.Mobile.UI.Tests.DeviceSession;
 using Freizeit = DalvoLio.WMS.Publication.Mobile.Model.Entities.Freizeit.Freizeit;
 
 namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
@@ -19,17 +20,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
     [Collection("Device")]
     public class AvailabilityJobTests
     {
-        private static void AssertInOrder(string text, params string[] parts)
-        {
-            var at = 0;
-            foreach (var part in parts)
-            {
-                var found = text.IndexOf(part, at, StringComparison.Ordinal);
-                Assert.True(found >= 0, $"'{part}' missing after position {at} in:\n{text}");
-                at = found + part.Length;
-            }
-        }
-
         private static string Times(Store store, DayOfWeek day) =>
             string.Join(" ", store.Find(1001).Availability.Where(a => a.Day == day).OrderBy(a => a.StartTime).Select(a => $"{a.StartTime:hh\\:mm}-{a.EndTime:hh\\:mm}"));
 

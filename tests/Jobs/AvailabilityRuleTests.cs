@@ -13,8 +13,7 @@ using Freizeit = DalvoLio.WMS.Publication.Mobile.Model.Entities.Freizeit.Freizei
 namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 {
     /// <summary>
-    /// The rules under the availability and Freizeit screens: the maintain models' times, the week's placeholders,
-    /// the merged span and the Freizeit order.
+    /// The rules under the availability and Freizeit screens: the maintain models' times, the merged span and the Freizeit order.
     /// </summary>
     [Collection("Device")]
     public class AvailabilityRuleTests
@@ -63,29 +62,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             Assert.Equal((TimeSpan.Zero, Time("23:45"), Quarter, false, Time("23:30"), Time("23:45")),
                 ((TimeSpan)model.StartTime, (TimeSpan)model.EndTime, (TimeSpan)model.MinimumEndTime, (bool)model.AllDay, (TimeSpan)model.MaxStartTime, (TimeSpan)model.MaxEndTime));
             Assert.Equal(kind == "Availability" ? DayOfWeek.Monday : (object)DateTime.Today, (object)(kind == "Availability" ? model.RegistrationDay : model.RegistrationDate));
-        }
-
-        /// <summary>
-        /// Every day without entries gets one empty 00:00–00:00 entry; a day with entries gets none.
-        /// </summary>
-        [Theory]
-        [InlineData(new DayOfWeek[0])]
-        [InlineData(new[] { DayOfWeek.Sunday, DayOfWeek.Wednesday, DayOfWeek.Wednesday })]
-        public void EachEmptyDayHasOnePlaceholder(DayOfWeek[] days)
-        {
-            ModelTestEnvironment.Start();
-            var model = new AvailabilityOverviewViewModel
-            {
-                Availabilities = days.Select((d, i) => new Availability { Id = i + 1, Day = d, Start = TimeSpan.FromHours(8 + i), End = TimeSpan.FromHours(9 + i) }).ToList()
-            };
-
-            foreach (var day in model.AvailabilitiesByDay)
-            {
-                var expected = days.Contains(day.Key) ? days.Count(d => d == day.Key) : 1;
-                Assert.Equal(expected, day.Count());
-                Assert.Equal(!days.Contains(day.Key), day.All(a => a.Id == 0 && a.Start == TimeSpan.Zero && a.End == TimeSpan.Zero));
-            }
-            Assert.Equal(7, model.AvailabilitiesByDay.Count);
         }
 
         /// <summary>

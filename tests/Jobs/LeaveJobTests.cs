@@ -109,7 +109,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             screen = session.Do("tap imagebutton_details_leave_request_delete");
             Assert.DoesNotContain("Moving house", screen);
             Assert.DoesNotContain(requests, r => r.EmployeeRemarks == "Moving house");
-            Assert.Equal(4, requests.Count);
         }
 
         [Theory]

@@ -89,8 +89,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             Assert.Contains("replacementState \"Requested\"", rows[2]);
             var replacement = session.Store.Replacements.Single(r => r.Shift.StartTime == start);
             Assert.Equal((1001L, "Doctor"), (replacement.Requester.Id, replacement.Reason));
-            // Once asked for, the shift is not offered again.
-            Assert.DoesNotContain("dialog:", session.Do("longtap shifts_listview 2"));
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using server::DalvoLio.WMS.Publication.WebApi.Contract.SchoolSchedule;
 using server::PublicationServer;
 using Xunit;
+using static DalvoLio.WMS.Publication.Mobile.UI.Tests.DeviceSession;
 
 namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
 {
@@ -37,17 +38,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
                 new SchoolScheduleDay { Day = DayOfWeek.Tuesday, Shifts = new List<SchoolShift> { new SchoolShift { Start = TimeSpan.FromHours(8), End = TimeSpan.FromHours(9) } } }
             }
         };
-
-        private static void AssertInOrder(string text, params string[] parts)
-        {
-            var at = 0;
-            foreach (var part in parts)
-            {
-                var found = text.IndexOf(part, at, StringComparison.Ordinal);
-                Assert.True(found >= 0, $"'{part}' missing after position {at} in:\n{text}");
-                at = found + part.Length;
-            }
-        }
 
         [Fact]
         public async Task OverviewShowsTheNoticeUntilDeclinedAndThePatternsShiftsPerWeekday()

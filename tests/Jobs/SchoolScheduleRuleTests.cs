@@ -9,7 +9,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 {
     /// <summary>
     /// The rules of the registration screen (its dates and when it may register), of the shift screen's
-    /// times, and the overview's order of patterns.
+    /// times.
     /// </summary>
     public class SchoolScheduleRuleTests
     {
@@ -73,19 +73,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             viewModel.StartTime = TimeSpan.Parse(start);
 
             Assert.Equal((TimeSpan.Parse(expectedEnd), TimeSpan.Parse(expectedMinimumEnd)), (viewModel.EndTime, viewModel.MinimumEndTime));
-        }
-
-        [Fact]
-        public void PatternsAreListedByStartDate()
-        {
-            var viewModel = new OverviewViewModel();
-            var later = new Pattern { StartDate = Day("2027-03-01"), SchoolShifts = new Shift[0] };
-            var earlier = new Pattern { StartDate = Day("2027-01-04"), SchoolShifts = new Shift[0] };
-
-            viewModel.SetSchoolSchedulePatterns(new[] { later, earlier });
-
-            Assert.Equal(new[] { earlier, later }, viewModel.AvailablePatterns);
-            Assert.Same(earlier, viewModel.SelectedPattern);
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using server::DalvoLio.WMS.Publication.WebApi.Contract.TimeRegistration;
 using server::PublicationServer;
 using Xunit;
+using static DalvoLio.WMS.Publication.Mobile.UI.Tests.DeviceSession;
 using Shift = server::DalvoLio.WMS.Publication.WebApi.Contract.Schedule.Shift;
 
 namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
@@ -48,17 +49,6 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
         {
             var start = screen.IndexOf(from, StringComparison.Ordinal);
             return screen.Substring(start, screen.IndexOf(until, start, StringComparison.Ordinal) - start);
-        }
-
-        private static void AssertInOrder(string text, params string[] parts)
-        {
-            var at = 0;
-            foreach (var part in parts)
-            {
-                var found = text.IndexOf(part, at, StringComparison.Ordinal);
-                Assert.True(found >= 0, $"'{part}' missing after position {at} in:\n{text}");
-                at = found + part.Length;
-            }
         }
 
         [Fact]

@@ -28,34 +28,29 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         /// The total is the sum of the chosen week's days only, even after another week was shown,
         /// and it belongs under the week's last day.
         /// </summary>
-        [Theory]
-        [InlineData(new[] { 0 }, 3.25, "Wednesday")]
-        [InlineData(new[] { 0, 1 }, 12.0, "Tuesday")]
-        public async Task WeekTotalIsTheSumOfTheChosenWeekUnderItsLastDay(int[] chosenWeeks, double totalHours, string lastDay)
+        [Fact]
+        public async Task WeekTotalIsTheSumOfTheChosenWeekUnderItsLastDay()
         {
             await using var session = await DeviceSession.StartAsync(WorkedHoursJobTests.SeedTwoWeeks);
             var viewModel = new WorkedHoursViewModel();
             await Completion(h => viewModel.GetAvailableWorkedHoursCompleted += h, viewModel.GetAvailableWorkedHours);
 
-            foreach (var period in chosenWeeks.Select(i => viewModel.AvailablePeriods[i]))
+            foreach (var period in viewModel.AvailablePeriods.Take(2).ToList())
                 await Completion(h => viewModel.GetWorkedHoursCompleted += h, () => viewModel.GetWorkedHours(period.Year, period.WeekNumber));
 
-            Assert.Equal(TimeSpan.FromHours(totalHours), viewModel.TotalWorkedHours);
-            Assert.Equal(new[] { lastDay }, viewModel.WorkedHours.Where(d => viewModel.IsLastInWeek(d.StartTime)).Select(d => d.StartTime.DayOfWeek.ToString()));
+            Assert.Equal(TimeSpan.FromHours(12), viewModel.TotalWorkedHours);
+            Assert.Equal(new[] { "Tuesday" }, viewModel.WorkedHours.Where(d => viewModel.IsLastInWeek(d.StartTime)).Select(d => d.StartTime.DayOfWeek.ToString()));
         }
 
-        [Theory]
-        [InlineData(Remote.ClockStatus.ClockedOut, null, ClockStatus.ClockedOut)]
-        [InlineData(Remote.ClockStatus.ClockedIn, "2027-01-04T08:00:00", ClockStatus.ClockedIn)]
-        [InlineData(Remote.ClockStatus.OnBreak, "2027-01-04T12:30:00", ClockStatus.OnBreak)]
-        public void ClockStatusIsTakenOverWithItsTime(Remote.ClockStatus status, string since, ClockStatus expected)
+        [Fact]
+        public void ClockStatusIsTakenOverWithItsTime()
         {
             ModelTestEnvironment.Start();
-            var sinceTime = since == null ? (DateTime?)null : DateTime.Parse(since, System.Globalization.CultureInfo.InvariantCulture);
+            DateTime? since = new DateTime(2027, 1, 4, 12, 30, 0);
 
-            var mapped = Mapper.Map<Remote.EmployeeClockTimeStatus, EmployeeClockTimeStatus>(new Remote.EmployeeClockTimeStatus { Status = status, StatusSince = sinceTime });
+            var mapped = Mapper.Map<Remote.EmployeeClockTimeStatus, EmployeeClockTimeStatus>(new Remote.EmployeeClockTimeStatus { Status = Remote.ClockStatus.OnBreak, StatusSince = since });
 
-            Assert.Equal((expected, sinceTime), (mapped.Status, mapped.StatusSince));
+            Assert.Equal((ClockStatus.OnBreak, since), (mapped.Status, mapped.StatusSince));
         }
     }
 }

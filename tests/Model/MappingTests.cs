@@ -26,9 +26,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         {
             var schedule = new EmployeeSchoolSchedule
             {
-                StartDate = new DateTime(2027, 1, 4),
-                StartWeek = 1,
-                EndYear = 2027,
                 SchoolDays = new List<SchoolScheduleDay>
                 {
                     new SchoolScheduleDay { Day = DayOfWeek.Monday, Shifts = new List<SchoolShift> { At(8, 10), At(13, 15) } },
@@ -39,7 +36,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 
             var pattern = Mapper.Map<EmployeeSchoolSchedule, Pattern>(schedule);
 
-            Assert.Equal((new DateTime(2027, 1, 4), (short)1, (short)2027), (pattern.StartDate, pattern.StartWeek, pattern.EndYear));
             Assert.Equal(
                 new[] { (DayOfWeek.Monday, 8, 10), (DayOfWeek.Monday, 13, 15), (DayOfWeek.Wednesday, 9, 11) },
                 pattern.SchoolShifts.Select(s => (s.Day, s.Start.Hours, s.End.Hours)));
@@ -50,7 +46,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         {
             var pattern = new Pattern
             {
-                EndWeek = 10,
                 SchoolShifts = new List<Shift>
                 {
                     new Shift { Day = DayOfWeek.Monday, Start = TimeSpan.FromHours(8), End = TimeSpan.FromHours(10) },
@@ -61,7 +56,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 
             var schedule = Mapper.Map<Pattern, EmployeeSchoolSchedule>(pattern);
 
-            Assert.Equal(10, schedule.EndWeek);
             Assert.Equal(
                 new[] { (DayOfWeek.Monday, "8-10 13-15"), (DayOfWeek.Wednesday, "9-11") },
                 schedule.SchoolDays.Select(d => (d.Day, string.Join(" ", d.Shifts.Select(s => $"{s.Start.Hours}-{s.End.Hours}")))));

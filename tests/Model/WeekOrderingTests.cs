@@ -9,7 +9,8 @@ using Availability = DalvoLio.WMS.Publication.Mobile.Model.Entities.Availability
 namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 {
     /// <summary>
-    /// Availability and school shifts are shown Monday to Sunday, each day by start time.
+    /// Availability and school shifts are shown Monday to Sunday, each day by start time; a day without
+    /// availability has one empty placeholder.
     /// </summary>
     public class WeekOrderingTests
     {

@@ -8,7 +8,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Helpers
     {
         /// <summary>
         /// The text of each enum value from the string named {EnumType}_{Value}, for example
-        /// RequestState_Approved. A value without a string is left out.
+        /// RequestState_Approved.
         /// </summary>
         public static Dictionary<T, string> GetLocalizedStrings<T>(Context context) where T : struct, Enum
         {
@@ -16,10 +16,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Helpers
             foreach (T value in Enum.GetValues(typeof(T)))
             {
                 var field = typeof(Resource.String).GetField(typeof(T).Name + "_" + value);
-                if (field != null)
-                {
-                    localizedStrings[value] = context.GetString((int)field.GetValue(null));
-                }
+                localizedStrings[value] = context.GetString((int)field.GetValue(null));
             }
 
             return localizedStrings;

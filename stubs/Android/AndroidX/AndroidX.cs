@@ -21,13 +21,7 @@ namespace AndroidX.Fragment.App
 
 	public class Fragment : HostedFragment
 	{
-		public Fragment() { }
-
-		public Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
 		public FragmentActivity Activity => (FragmentActivity)HostActivity;
-
-		public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
 	}
 
 	public class FragmentManager : Java.Lang.Object
@@ -47,7 +41,6 @@ namespace AndroidX.Fragment.App
 
 		internal FragmentTransaction(FragmentHost host) { _host = host; }
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { _operations.Add(() => _host.Add(containerViewId, fragment, tag)); return this; }
 		public FragmentTransaction Detach(Fragment fragment) { _operations.Add(() => _host.Detach(fragment)); return this; }
 		public FragmentTransaction Attach(Fragment fragment) { _operations.Add(() => _host.Attach(fragment)); return this; }

@@ -9,7 +9,7 @@ using Android.Widget;
 
 namespace Android.App
 {
-	public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+	public enum Result { Canceled = 0, Ok = -1 }
 
 	public class Activity : Context
 	{
@@ -17,7 +17,6 @@ namespace Android.App
 
 		internal States State = States.New;
 		internal Activity ResultTo;
-		internal Android.Phone.HostedFragment ResultToFragment;
 		internal int RequestCodeForResult = -1;
 		internal Result ResultCodeSet = Result.Canceled;
 		internal Intent ResultDataSet;
@@ -45,7 +44,6 @@ namespace Android.App
 		protected virtual void OnPause() { }
 		protected virtual void OnStop() { }
 		protected virtual void OnDestroy() { }
-		protected virtual void OnNewIntent(Intent intent) { }
 		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 		public virtual void OnBackPressed() => Finish();
 		public virtual bool OnTouchEvent(MotionEvent e) => false;
@@ -57,7 +55,6 @@ namespace Android.App
 		internal void PerformPause() { State = States.Paused; ForFragments(f => f.MoveAll()); OnPause(); }
 		internal void PerformStop() { State = States.Stopped; ForFragments(f => f.MoveAll()); OnStop(); }
 		internal void PerformDestroy() { State = States.Destroyed; ForFragments(f => f.MoveAll()); OnDestroy(); }
-		internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
 		void ForFragments(Action<Android.Phone.FragmentHost> action)
@@ -72,19 +69,11 @@ namespace Android.App
 			Content.AddView(Android.Phone.Layouts.Inflate(this, layoutResId));
 		}
 
-		public void SetContentView(View view)
-		{
-			Content.RemoveAllViews();
-			Content.AddView(view);
-		}
-
 		public T FindViewById<T>(int id) where T : View => (T)Content.FindViewById(id);
 
 		public View FindViewById(int id) => Content.FindViewById(id);
 
 		public void StartActivityForResult(Intent intent, int requestCode) => Android.Phone.Os.StartActivity(this, intent, requestCode);
-
-		public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
 		public void SetResult(Result resultCode, Intent data)
 		{
@@ -103,7 +92,7 @@ namespace Android.App
 
 namespace Android.Content.PM
 {
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+	public enum ScreenOrientation { Portrait = 1 }
 
-	public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+	public enum LaunchMode { SingleTop = 1 }
 }

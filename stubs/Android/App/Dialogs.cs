@@ -9,21 +9,14 @@ using Android.Widget;
 
 namespace Android.Content
 {
-	public interface IDialogInterface { void Dismiss(); void Cancel(); }
-
-	public class DialogClickEventArgs : EventArgs
-	{
-		public DialogClickEventArgs(int which) { Which = which; }
-
-		public int Which { get; private set; }
-	}
+	public class DialogClickEventArgs : EventArgs { }
 }
 
 namespace Android.App
 {
 	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
-	public class Dialog : Java.Lang.Object, IDialogInterface
+	public class Dialog : Java.Lang.Object
 	{
 		public Dialog(Context context) { Context = context; }
 
@@ -36,9 +29,7 @@ namespace Android.App
 		internal event EventHandler DismissEvent;
 
 		public void SetTitle(string title) => Title = title;
-		public void SetTitle(int titleId) => Title = Context.Resources.GetString(titleId);
 		public void SetCancelable(bool cancelable) => Cancelable = cancelable;
-		public void SetContentView(View view) => View = view;
 
 		public virtual void Show()
 		{
@@ -85,7 +76,7 @@ namespace Android.App
 		public bool PerformButton(DialogButtonType which)
 		{
 			if (!_buttons.TryGetValue(which, out var button)) return false;
-			button.Handler?.Invoke(this, new DialogClickEventArgs((int)which));
+			button.Handler?.Invoke(this, new DialogClickEventArgs());
 			Dismiss();
 			return true;
 		}
@@ -125,15 +116,12 @@ namespace Android.App
 			Android.Phone.Os.ProgressShown.Add(this);
 		}
 
-		public static ProgressDialog Show(Context context, string title, string message, bool indeterminate) =>
-			Show(context, title, message, indeterminate, false);
-
-		public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
+		public static ProgressDialog Show(Context context, string title, string message, bool indeterminate)
 		{
 			var dialog = new ProgressDialog(context);
 			dialog.SetTitle(title);
 			dialog.SetMessage(message);
-			dialog.SetCancelable(cancelable);
+			dialog.SetCancelable(false);
 			dialog.Show();
 			return dialog;
 		}

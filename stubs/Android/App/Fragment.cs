@@ -26,12 +26,6 @@ namespace Android.App
 
 		public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
 
-		public void Dismiss()
-		{
-			Dialog?.Dismiss();
-			Host?.Remove(this);
-		}
-
 		public override void OnActivityCreated(Bundle savedInstanceState)
 		{
 			Dialog = OnCreateDialog(savedInstanceState);

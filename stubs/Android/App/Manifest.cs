@@ -10,14 +10,10 @@ namespace Android.App
 	public sealed class ActivityAttribute : Attribute
 	{
 		public string Label { get; set; }
-		public string Icon { get; set; }
 		public string Theme { get; set; }
-		public string Name { get; set; }
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
-		public bool Exported { get; set; }
 		public LaunchMode LaunchMode { get; set; }
-		public ScreenOrientation ScreenOrientation { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -27,23 +23,16 @@ namespace Android.App
 
 		public string[] Actions { get; private set; }
 		public string[] Categories { get; set; }
-		public string DataScheme { get; set; }
 		public string[] DataSchemes { get; set; }
-		public string DataHost { get; set; }
 		public string[] DataHosts { get; set; }
 		public string DataPath { get; set; }
 		public string[] DataPaths { get; set; }
-		public string DataPathPrefix { get; set; }
-		public string[] DataPathPrefixes { get; set; }
 		public bool AutoVerify { get; set; }
-		public int Priority { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ServiceAttribute : Attribute
 	{
-		public string Name { get; set; }
 		public bool Exported { get; set; }
-		public bool Enabled { get; set; }
 	}
 }

@@ -6,15 +6,13 @@ using Android.Content;
 
 namespace Android.App
 {
-	public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+	public enum NotificationImportance { Default = 3 }
 
 	public class NotificationChannel : Java.Lang.Object
 	{
-		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
 
 		public string Id { get; private set; }
-		public string Name { get; private set; }
-		public NotificationImportance Importance { get; private set; }
 		public int LightColor { get; set; }
 		public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
 		public void SetVibrationPattern(long[] pattern) { }
@@ -40,8 +38,6 @@ namespace Android.App
 			else
 				Android.Phone.Os.Notify(id, notification);
 		}
-
-		public void Cancel(int id) => Android.Phone.Os.Notifications.RemoveAll(n => n.Id == id);
 	}
 
 	public class Notification : Java.Lang.Object
@@ -69,7 +65,7 @@ namespace Android.App
 	}
 
 	[Flags]
-	public enum PendingIntentFlags { OneShot = 0x40000000, NoCreate = 0x20000000, CancelCurrent = 0x10000000, UpdateCurrent = 0x08000000, Immutable = 0x04000000 }
+	public enum PendingIntentFlags { UpdateCurrent = 0x08000000, Immutable = 0x04000000 }
 
 	public class PendingIntent : Java.Lang.Object
 	{
@@ -83,9 +79,5 @@ namespace Android.App
 		public void Send() => Android.Phone.Os.StartActivity(Context, Intent, -1);
 	}
 
-	public class Service : Context
-	{
-		public virtual void OnCreate() { }
-		public virtual void OnDestroy() { }
-	}
+	public class Service : Context { }
 }

@@ -10,8 +10,6 @@ namespace Xamarin.Auth
 {
 	public class Account
 	{
-		public Account() : this("", null) { }
-
 		public Account(string username, IDictionary<string, string> properties)
 		{
 			Username = username;
@@ -29,8 +27,6 @@ namespace Xamarin.Auth
 		internal static readonly Dictionary<string, List<Account>> Stored = new Dictionary<string, List<Account>>();
 
 		public static AccountStore Create() => new KeyStoreAccountStore();
-
-		public static AccountStore Create(Context context) => Create();
 
 		public abstract void Save(Account account, string serviceId);
 
@@ -74,11 +70,7 @@ namespace Xamarin.Auth
 	{
 		public AuthenticatorErrorEventArgs(string message) { Message = message; }
 
-		public AuthenticatorErrorEventArgs(Exception exception) : this(exception.Message) { Exception = exception; }
-
 		public string Message { get; private set; }
-
-		public Exception Exception { get; private set; }
 	}
 
 	public abstract class Authenticator
@@ -95,8 +87,6 @@ namespace Xamarin.Auth
 		protected abstract Uri GetInitialUrl();
 
 		public virtual void OnSucceeded(Account account) => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
-
-		public virtual void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(null));
 
 		public virtual void OnError(string message) => Error?.Invoke(this, new AuthenticatorErrorEventArgs(message));
 	}
@@ -129,7 +119,6 @@ namespace Xamarin.Auth
 			Scope = scope;
 			AuthorizeUrl = authorizeUrl;
 			RedirectUrl = redirectUrl;
-			IsUsingNativeUI = isUsingNativeUI;
 		}
 
 		public string ClientId { get; private set; }
@@ -139,8 +128,6 @@ namespace Xamarin.Auth
 		public Uri AuthorizeUrl { get; private set; }
 
 		public Uri RedirectUrl { get; private set; }
-
-		public bool IsUsingNativeUI { get; private set; }
 
 		public OAuth2.State State { get; set; }
 

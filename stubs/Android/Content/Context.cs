@@ -65,11 +65,9 @@ namespace Android.Content.Res
 	{
 		internal static readonly Resources Instance = new Resources();
 
-		public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics { WidthPixels = 1080, HeightPixels = 1920, Density = 3f };
+		public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics { WidthPixels = 1080, HeightPixels = 1920 };
 
 		public string GetString(int id) => Android.Phone.Layouts.GetString(id);
-
-		public string[] GetStringArray(int id) => Android.Phone.Layouts.GetStringArray(Android.Phone.Os.ResourceName("Array", id));
 
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Android.Phone.Layouts.GetDrawable(Android.Phone.Os.ResourceName("Drawable", id));
 
@@ -95,6 +93,5 @@ namespace Android.Util
 	{
 		public int WidthPixels { get; set; }
 		public int HeightPixels { get; set; }
-		public float Density { get; set; }
 	}
 }

@@ -10,8 +10,7 @@ namespace Android.Content
 		NewTask = 0x10000000,
 		SingleTop = 0x20000000,
 		ClearTop = 0x04000000,
-		ClearTask = 0x00008000,
-		NoHistory = 0x40000000
+		ClearTask = 0x00008000
 	}
 
 	public class Intent : Java.Lang.Object
@@ -39,7 +38,7 @@ namespace Android.Content
 
 		public Intent(Intent other)
 		{
-			Action = other.Action; Data = other.Data; Component = other.Component; Flags = other.Flags; Type = other.Type;
+			Action = other.Action; Data = other.Data; Component = other.Component; Flags = other.Flags;
 			Categories.UnionWith(other.Categories);
 			foreach (var pair in other.ExtrasMap) ExtrasMap[pair.Key] = pair.Value;
 		}
@@ -49,16 +48,15 @@ namespace Android.Content
 		public string DataString => Data?.ToString();
 		public Type Component { get; set; }
 		public ActivityFlags Flags { get; set; }
-		public string Type { get; private set; }
 		public ISet<string> Categories { get; } = new HashSet<string>();
 		internal Dictionary<string, object> ExtrasMap { get; } = new Dictionary<string, object>();
 
-		public Android.OS.Bundle Extras => ExtrasMap.Count == 0 ? null : new Android.OS.Bundle(ExtrasMap);
+		public Android.OS.Bundle Extras => ExtrasMap.Count == 0 ? null : new Android.OS.Bundle();
 
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-		public Intent SetType(string type) { Type = type; return this; }
+		public Intent SetType(string type) => this;
 		public Intent AddCategory(string category) { Categories.Add(category); return this; }
 
 		public Intent PutExtra(string name, string value) { ExtrasMap[name] = value; return this; }

@@ -7,11 +7,10 @@ using System.Xml.Linq;
 namespace Android.Content.PM
 {
 	[Flags]
-	public enum PackageInfoFlags { None = 0 }
+	public enum PackageInfoFlags { }
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public int VersionCode { get; internal set; }
 		public string VersionName { get; internal set; }
 	}
@@ -37,7 +36,6 @@ namespace Android.Content.PM
 			int.TryParse((string)manifest.Attribute(AndroidNs + "versionCode"), out var versionCode);
 			return new PackageInfo
 			{
-				PackageName = packageName,
 				VersionCode = versionCode,
 				VersionName = (string)manifest.Attribute(AndroidNs + "versionName")
 			};

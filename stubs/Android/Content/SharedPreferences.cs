@@ -6,11 +6,9 @@ namespace Android.Content
 {
 	public interface ISharedPreferences
 	{
-		IDictionary<string, object> All { get; }
 		bool Contains(string key);
 		bool GetBoolean(string key, bool defValue);
 		string GetString(string key, string defValue);
-		int GetInt(string key, int defValue);
 		long GetLong(string key, long defValue);
 		ISharedPreferencesEditor Edit();
 	}
@@ -19,23 +17,19 @@ namespace Android.Content
 	{
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor PutString(string key, string value);
-		ISharedPreferencesEditor PutInt(string key, int value);
 		ISharedPreferencesEditor PutLong(string key, long value);
 		ISharedPreferencesEditor Remove(string key);
 		ISharedPreferencesEditor Clear();
 		bool Commit();
-		void Apply();
 	}
 
 	internal class SharedPreferences : ISharedPreferences
 	{
 		readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
-		public IDictionary<string, object> All { get { lock (_values) return new Dictionary<string, object>(_values); } }
 		public bool Contains(string key) { lock (_values) return _values.ContainsKey(key); }
 		public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
 		public string GetString(string key, string defValue) => Get(key, defValue);
-		public int GetInt(string key, int defValue) => Get(key, defValue);
 		public long GetLong(string key, long defValue) => Get(key, defValue);
 		public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -56,12 +50,10 @@ namespace Android.Content
 
 			public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
 			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
-			public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
 			public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
 			public ISharedPreferencesEditor Remove(string key) => Put(key, null);
 			public ISharedPreferencesEditor Clear() { _changes.Add(v => v.Clear()); return this; }
 			public bool Commit() { lock (_owner._values) _changes.ForEach(c => c(_owner._values)); _changes.Clear(); return true; }
-			public void Apply() => Commit();
 		}
 	}
 }

@@ -14,13 +14,13 @@ namespace Xamarin.Forms
 {
 	public static class Forms
 	{
-		public static bool IsInitialized { get; private set; }
+		static bool _initialized;
 
 		public static void Init(Context activity, Bundle bundle)
 		{
-			if (IsInitialized) return;
+			if (_initialized) return;
 			Device.PlatformServices = new AndroidPlatformServices();
-			IsInitialized = true;
+			_initialized = true;
 		}
 
 		class AndroidPlatformServices : IPlatformServices

@@ -10,15 +10,6 @@ namespace Android.Graphics
 
 		public Color(int argb) { _argb = argb; }
 
-		public Color(int r, int g, int b) : this(r, g, b, 255) { }
-
-		public Color(int r, int g, int b, int a) { _argb = (a << 24) | (r << 16) | (g << 8) | b; }
-
-		public byte A => (byte)(_argb >> 24);
-		public byte R => (byte)(_argb >> 16);
-		public byte G => (byte)(_argb >> 8);
-		public byte B => (byte)_argb;
-
 		public static Color Black => new Color(unchecked((int)0xFF000000));
 		public static Color DarkGray => new Color(unchecked((int)0xFF444444));
 		public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
@@ -33,11 +24,7 @@ namespace Android.Graphics
 			return new Color(unchecked((int)value));
 		}
 
-		public int ToArgb() => _argb;
-
 		public static implicit operator int(Color color) => color._argb;
-
-		public override string ToString() => "#" + ((uint)_argb).ToString("X8");
 	}
 
 	public class Typeface : Java.Lang.Object
@@ -61,27 +48,23 @@ namespace Android.Graphics.Drawables
 
 	public class ColorDrawable : Drawable
 	{
-		public ColorDrawable(Color color) { Color = color; }
-
-		public Color Color { get; set; }
+		public ColorDrawable(Color color) { }
 	}
 
 	/// <summary>A &lt;shape&gt; drawable.</summary>
 	public class GradientDrawable : Drawable
 	{
-		public int Color { get; private set; }
-
-		public void SetColor(int argb) => Color = argb;
+		public void SetColor(int argb) { }
 	}
 }
 
 namespace Android.Media
 {
-	public enum AudioContentType { Unknown = 0, Speech = 1, Music = 2, Movie = 3, Sonification = 4 }
-	public enum AudioUsageKind { Unknown = 0, Media = 1, Notification = 5, NotificationCommunicationDelayed = 9 }
-	public enum Stream { Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+	public enum AudioContentType { Sonification = 4 }
+	public enum AudioUsageKind { NotificationCommunicationDelayed = 9 }
+	public enum Stream { Notification = 5 }
 	[Flags] public enum AudioFlags { None = 0 }
-	public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4 }
+	public enum RingtoneType { Notification = 2 }
 
 	public class AudioAttributes : Java.Lang.Object
 	{
@@ -117,15 +100,10 @@ namespace Android.Animation
 		public void Start()
 		{
 			AnimatedValue = _end;
-			Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+			Update?.Invoke(this, new AnimatorUpdateEventArgs());
 		}
 
-		public class AnimatorUpdateEventArgs : EventArgs
-		{
-			public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
-
-			public ValueAnimator Animation { get; private set; }
-		}
+		public class AnimatorUpdateEventArgs : EventArgs { }
 	}
 }
 
@@ -134,8 +112,6 @@ namespace Android.Util
 	public static class Log
 	{
 		public static int Debug(string tag, string msg) => 0;
-		public static int Info(string tag, string msg) => 0;
-		public static int Warn(string tag, string msg) { Console.Error.WriteLine($"W/{tag}: {msg}"); return 0; }
 		public static int Error(string tag, string msg) { Console.Error.WriteLine($"E/{tag}: {msg}"); return 0; }
 	}
 }

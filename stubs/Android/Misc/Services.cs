@@ -45,13 +45,5 @@ namespace Firebase.Messaging
 		public RemoteMessage(IDictionary<string, string> data) { Data = new Dictionary<string, string>(data); }
 
 		public IDictionary<string, string> Data { get; private set; }
-		public string From => "device";
-		public Notification GetNotification() => null;
-
-		public class Notification : Java.Lang.Object
-		{
-			public string Title { get; set; }
-			public string Body { get; set; }
-		}
 	}
 }

@@ -27,7 +27,6 @@ namespace Android.Phone
 
 		public string Tag { get; internal set; }
 		public View View { get; private set; }
-		public Android.Content.Context Context => HostActivity;
 		public Android.Content.Res.Resources Resources => HostActivity.Resources;
 		public string GetString(int resId) => Resources.GetString(resId);
 
@@ -40,11 +39,6 @@ namespace Android.Phone
 		public virtual void OnStop() { }
 		public virtual void OnDestroyView() { }
 		public virtual void OnDestroy() { }
-		public virtual void OnActivityResult(int requestCode, Result resultCode, Android.Content.Intent data) { }
-
-		public void StartActivity(Android.Content.Intent intent) => Os.StartActivity(HostActivity, intent, -1);
-
-		public void StartActivityForResult(Android.Content.Intent intent, int requestCode) => Os.StartActivity(HostActivity, intent, requestCode, this);
 
 		/// <summary>Moves the fragment up or down to the target state, one callback at a time.</summary>
 		internal void MoveTo(States target)
@@ -163,8 +157,5 @@ namespace Android.Phone
 
 namespace Android.Runtime
 {
-	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
-
-	[AttributeUsage(AttributeTargets.All)]
-	public sealed class PreserveAttribute : Attribute { public bool AllMembers { get; set; } }
+	public enum JniHandleOwnership { }
 }

@@ -70,11 +70,7 @@ namespace Android.Phone
 			if (file == null) throw new NotFoundException("drawable/" + name);
 			if (Path.GetExtension(file) != ".xml") return new Drawable();
 			var root = XDocument.Load(file).Root;
-			if (root.Name.LocalName != "shape") return new Drawable();
-			var shape = new GradientDrawable();
-			var solid = (string)root.Element("solid")?.Attribute(AndroidNs + "color");
-			if (solid != null) shape.SetColor(Color.ParseColor(ResolveColor(solid)));
-			return shape;
+			return root.Name.LocalName == "shape" ? new GradientDrawable() : new Drawable();
 		}
 
 		static Drawable Background(string value)

@@ -91,15 +91,15 @@ namespace Android.Phone
 				UiThread.Instance.Post(_ => BringToFront(), null);
 		}
 
-		internal static void StartActivity(Context from, Intent intent, int requestCode, HostedFragment fragment = null)
+		internal static void StartActivity(Context from, Intent intent, int requestCode)
 		{
 			var copy = new Intent(intent);
-			UiThread.Instance.Post(_ => Start(from as Activity, copy, requestCode, fragment), null);
+			UiThread.Instance.Post(_ => Start(from as Activity, copy, requestCode), null);
 		}
 
 		internal static void Finish(Activity activity) => UiThread.Instance.Post(_ => Destroy(activity), null);
 
-		static void Start(Activity from, Intent intent, int requestCode, HostedFragment fragment)
+		static void Start(Activity from, Intent intent, int requestCode)
 		{
 			var type = intent.Component ?? Resolve(intent);
 			if (type == null)
@@ -114,7 +114,6 @@ namespace Android.Phone
 			if (previous != null && previous.GetType() == type && (intent.Flags.HasFlag(ActivityFlags.SingleTop) || attribute?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop))
 			{
 				MoveToResumed(previous);
-				previous.PerformNewIntent(intent);
 				return;
 			}
 			if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && Stack.Any(a => a.GetType() == type))
@@ -126,7 +125,7 @@ namespace Android.Phone
 
 			var activity = (Activity)Activator.CreateInstance(type);
 			activity.Intent = intent;
-			if (requestCode >= 0) { activity.ResultTo = from; activity.ResultToFragment = fragment; activity.RequestCodeForResult = requestCode; }
+			if (requestCode >= 0) { activity.ResultTo = from; activity.RequestCodeForResult = requestCode; }
 			if (previous?.State == Activity.States.Resumed) previous.PerformPause();
 			Stack.Add(activity);
 			activity.PerformCreate();
@@ -154,11 +153,7 @@ namespace Android.Phone
 			foreach (var dialog in Dialogs.Where(d => d.Context == activity).ToList()) dialog.Dismiss();
 
 			if (activity.ResultTo != null && Stack.Contains(activity.ResultTo))
-			{
-				if (activity.ResultToFragment != null)
-					activity.ResultToFragment.OnActivityResult(activity.RequestCodeForResult, activity.ResultCodeSet, activity.ResultDataSet);
 				activity.ResultTo.PerformActivityResult(activity.RequestCodeForResult, activity.ResultCodeSet, activity.ResultDataSet);
-			}
 
 			if (wasTop && Outside == null)
 			{
@@ -234,20 +229,17 @@ namespace Android.Phone
 				.FirstOrDefault();
 		}
 
-		static string[] Hosts(IntentFilterAttribute filter) => (filter.DataHosts ?? new string[0]).Concat(new[] { filter.DataHost }).Where(h => h != null).ToArray();
+		static string[] Hosts(IntentFilterAttribute filter) => filter.DataHosts ?? new string[0];
 
 		static bool Matches(IntentFilterAttribute filter, Android.Net.Uri uri)
 		{
-			var schemes = (filter.DataSchemes ?? new string[0]).Concat(new[] { filter.DataScheme }).Where(s => s != null);
-			if (!schemes.Contains(uri.Scheme, StringComparer.OrdinalIgnoreCase)) return false;
+			if (!(filter.DataSchemes ?? new string[0]).Contains(uri.Scheme, StringComparer.OrdinalIgnoreCase)) return false;
 			var hosts = Hosts(filter);
 			if (hosts.Length == 0) return true;
 			if (!hosts.Contains(uri.Host, StringComparer.OrdinalIgnoreCase)) return false;
 			var paths = (filter.DataPaths ?? new string[0]).Concat(new[] { filter.DataPath }).Where(p => p != null).ToArray();
-			var prefixes = (filter.DataPathPrefixes ?? new string[0]).Concat(new[] { filter.DataPathPrefix }).Where(p => p != null).ToArray();
-			if (paths.Length == 0 && prefixes.Length == 0) return true;
-			var path = string.IsNullOrEmpty(uri.Path) ? "/" : uri.Path;
-			return paths.Contains(path) || prefixes.Any(p => path.StartsWith(p, StringComparison.Ordinal));
+			if (paths.Length == 0) return true;
+			return paths.Contains(string.IsNullOrEmpty(uri.Path) ? "/" : uri.Path);
 		}
 
 		/// <summary>Another app opens a URL (a link tapped in a mail): the app if a filter takes it, else the browser.</summary>

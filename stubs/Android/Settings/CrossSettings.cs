@@ -9,14 +9,11 @@ namespace Plugin.Settings.Abstractions
 	{
 		string GetValueOrDefault(string key, string defaultValue, string fileName = null);
 		bool GetValueOrDefault(string key, bool defaultValue, string fileName = null);
-		int GetValueOrDefault(string key, int defaultValue, string fileName = null);
 		DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
 		bool AddOrUpdateValue(string key, string value, string fileName = null);
 		bool AddOrUpdateValue(string key, bool value, string fileName = null);
-		bool AddOrUpdateValue(string key, int value, string fileName = null);
 		bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
 		void Remove(string key, string fileName = null);
-		bool Contains(string key, string fileName = null);
 	}
 }
 
@@ -34,17 +31,14 @@ namespace Plugin.Settings
 
 			public string GetValueOrDefault(string key, string defaultValue, string fileName = null) => Preferences.GetString(key, defaultValue);
 			public bool GetValueOrDefault(string key, bool defaultValue, string fileName = null) => Preferences.GetBoolean(key, defaultValue);
-			public int GetValueOrDefault(string key, int defaultValue, string fileName = null) => Preferences.GetInt(key, defaultValue);
 			public DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null) =>
 				Preferences.Contains(key) ? DateTime.FromBinary(Preferences.GetLong(key, 0)) : defaultValue;
 
 			public bool AddOrUpdateValue(string key, string value, string fileName = null) => Preferences.Edit().PutString(key, value).Commit();
 			public bool AddOrUpdateValue(string key, bool value, string fileName = null) => Preferences.Edit().PutBoolean(key, value).Commit();
-			public bool AddOrUpdateValue(string key, int value, string fileName = null) => Preferences.Edit().PutInt(key, value).Commit();
 			public bool AddOrUpdateValue(string key, DateTime value, string fileName = null) => Preferences.Edit().PutLong(key, value.ToBinary()).Commit();
 
 			public void Remove(string key, string fileName = null) => Preferences.Edit().Remove(key).Commit();
-			public bool Contains(string key, string fileName = null) => Preferences.Contains(key);
 		}
 	}
 }

@@ -22,7 +22,6 @@ namespace Android.Views
 		public ViewStates Visibility { get; set; }
 		public virtual bool Enabled { get; set; } = true;
 		public float Alpha { get; set; } = 1f;
-		public Java.Lang.Object Tag { get; set; }
 		public ViewGroup Parent { get; internal set; }
 		public Drawable Background { get; set; }
 		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(-1, -2);
@@ -62,7 +61,6 @@ namespace Android.Views
 
 		internal virtual View FindViewTraversal(int id) => Id == id ? this : null;
 
-		public override string ToString() => GetType().Name + " " + Id;
 	}
 
 	public class ViewGroup : View
@@ -99,12 +97,8 @@ namespace Android.Views
 
 		public class LayoutParams : Java.Lang.Object
 		{
-			public const int MatchParent = -1;
-			public const int WrapContent = -2;
+			public LayoutParams(int width, int height) { Height = height; }
 
-			public LayoutParams(int width, int height) { Width = width; Height = height; }
-
-			public int Width { get; set; }
 			public int Height { get; set; }
 		}
 	}
@@ -127,7 +121,7 @@ namespace Android.Views
 		}
 	}
 
-	public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+	public enum MotionEventActions { Down = 0, Up = 1 }
 
 	public class MotionEvent : Java.Lang.Object
 	{
@@ -136,7 +130,5 @@ namespace Android.Views
 		public MotionEventActions Action { get; private set; }
 		public float RawX { get; private set; }
 		public float RawY { get; private set; }
-		public float GetX() => RawX;
-		public float GetY() => RawY;
 	}
 }

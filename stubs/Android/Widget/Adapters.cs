@@ -25,7 +25,6 @@ namespace Android.Widget
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 		public virtual bool IsEnabled(int position) => true;
-		public virtual bool HasStableIds => false;
 		public void NotifyDataSetChanged() => DataChanged?.Invoke();
 	}
 
@@ -65,8 +64,6 @@ namespace Android.Widget
 
 	public abstract class BaseExpandableListAdapter : Java.Lang.Object
 	{
-		internal event Action DataChanged;
-
 		public abstract int GroupCount { get; }
 		public abstract int GetChildrenCount(int groupPosition);
 		public abstract Java.Lang.Object GetGroup(int groupPosition);
@@ -77,7 +74,6 @@ namespace Android.Widget
 		public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 		public abstract bool HasStableIds { get; }
-		public void NotifyDataSetChanged() => DataChanged?.Invoke();
 	}
 
 	public abstract class AdapterView : ViewGroup
@@ -95,49 +91,39 @@ namespace Android.Widget
 		public virtual bool PerformItemClick(int position)
 		{
 			if (position < 0 || position >= Rows.Count || ItemClick == null) return false;
-			ItemClick(this, new ItemClickEventArgs(this, Rows[position], position, position));
+			ItemClick(this, new ItemClickEventArgs(position));
 			return true;
 		}
 
 		public bool PerformItemLongClick(int position)
 		{
 			if (position < 0 || position >= Rows.Count || ItemLongClick == null) return false;
-			ItemLongClick(this, new ItemLongClickEventArgs(true, this, Rows[position], position, position));
+			ItemLongClick(this, new ItemLongClickEventArgs(position));
 			return true;
 		}
 
 		protected void RaiseItemSelected(int position) =>
-			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
+			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(position));
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+			public ItemClickEventArgs(int position) { Position = position; }
 
-			public AdapterView Parent { get; private set; }
-			public View View { get; private set; }
 			public int Position { get; private set; }
-			public long Id { get; private set; }
 		}
 
 		public class ItemLongClickEventArgs : EventArgs
 		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) { Handled = handled; Parent = parent; View = view; Position = position; Id = id; }
+			public ItemLongClickEventArgs(int position) { Position = position; }
 
-			public bool Handled { get; set; }
-			public AdapterView Parent { get; private set; }
-			public View View { get; private set; }
 			public int Position { get; private set; }
-			public long Id { get; private set; }
 		}
 
 		public class ItemSelectedEventArgs : EventArgs
 		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+			public ItemSelectedEventArgs(int position) { Position = position; }
 
-			public AdapterView Parent { get; private set; }
-			public View View { get; private set; }
 			public int Position { get; private set; }
-			public long Id { get; private set; }
 		}
 	}
 
@@ -191,7 +177,6 @@ namespace Android.Widget
 		public void SetAdapter(BaseExpandableListAdapter adapter)
 		{
 			_adapter = adapter;
-			_adapter.DataChanged += Invalidate;
 			Invalidate();
 		}
 

@@ -23,19 +23,15 @@ namespace Android.Widget
 				var before = _text;
 				_text = value ?? "";
 				if (before == _text) return;
-				TextChanged?.Invoke(this, new TextChangedEventArgs(_text, 0, before.Length, _text.Length));
-				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(null));
+				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
 			}
 		}
 
-		public Color CurrentTextColor { get; private set; } = Color.Black;
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 
-		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
-		public void SetText(int resId) => Text = Resources.GetString(resId);
-		public void SetTextColor(Color color) => CurrentTextColor = color;
+		public void SetTextColor(Color color) { }
 		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
 	}
 
@@ -66,7 +62,7 @@ namespace Android.Widget
 			{
 				if (_checked == value) return;
 				_checked = value;
-				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
 			}
 		}
 
@@ -74,12 +70,7 @@ namespace Android.Widget
 
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
-		public class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-
-			public bool IsChecked { get; private set; }
-		}
+		public class CheckedChangeEventArgs : EventArgs { }
 	}
 
 	public class Switch : CompoundButton { public Switch(Context context) : base(context) { } }
@@ -88,9 +79,7 @@ namespace Android.Widget
 	{
 		public ImageView(Context context) : base(context) { }
 
-		public int ImageResource { get; private set; }
-
-		public void SetImageResource(int resId) => ImageResource = resId;
+		public void SetImageResource(int resId) { }
 	}
 
 	public class ImageButton : ImageView
@@ -109,7 +98,7 @@ namespace Android.Widget
 	public class ScrollView : FrameLayout { public ScrollView(Context context) : base(context) { } }
 
 
-	public enum ToastLength { Short = 0, Long = 1 }
+	public enum ToastLength { Short = 0 }
 
 	public class Toast : Java.Lang.Object
 	{
@@ -148,27 +137,7 @@ namespace Android.Widget
 
 namespace Android.Text
 {
-	public class TextChangedEventArgs : EventArgs
-	{
-		public TextChangedEventArgs(string text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-
-		public System.Collections.Generic.IEnumerable<char> Text { get; private set; }
-		public int Start { get; private set; }
-		public int BeforeCount { get; private set; }
-		public int AfterCount { get; private set; }
-	}
-
-	public class AfterTextChangedEventArgs : EventArgs
-	{
-		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-
-		public IEditable Editable { get; private set; }
-	}
-
-	public interface IEditable { }
-
-	[Flags]
-	public enum InputTypes { ClassText = 1, ClassNumber = 2, ClassDatetime = 4 }
+	public class AfterTextChangedEventArgs : EventArgs { }
 }
 
 namespace Android.Text.Method

@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace DalvoLio.WMS.Publication.Mobile.Model.Networking.Authentication
 {
     /// <summary>
-    /// The claims of the access token, read from its middle (payload) part. A missing or
-    /// unreadable token gives an empty payload.
+    /// The claims of the access token, read from its middle (payload) part. A missing token,
+    /// or one not in three parts, gives an empty payload.
     /// </summary>
     public class AccessTokenPayload
     {
@@ -21,16 +20,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Networking.Authentication
             if (parts == null || parts.Length != 3)
                 return;
 
-            JObject payload;
-            try
-            {
-                payload = JObject.Parse(Encoding.UTF8.GetString(DecodeBase64Url(parts[1])));
-            }
-            catch (Exception e) when (e is FormatException || e is JsonException)
-            {
-                return;
-            }
-
+            var payload = JObject.Parse(Encoding.UTF8.GetString(DecodeBase64Url(parts[1])));
             EmployeeId = (long?)payload["employee_id"];
             ShopId = (long?)payload["shop_id"];
             ClientCode = (string)payload["client_code"];

@@ -49,13 +49,13 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Availability
 
             // The week's entries are kept in the view model, which groups them by day for the
             // overlap check on save.
-            if (JsonSerializer.TryDeserialize(Intent.GetStringExtra("Availabilities"), true, out List<AvailabilityModel> availabilities) && availabilities != null)
+            if (JsonSerializer.TryDeserialize(Intent.GetStringExtra("Availabilities"), true, out List<AvailabilityModel> availabilities))
             {
                 ViewModel.Availabilities = availabilities;
             }
 
             // Only an entry tapped on the overview is passed; without it a new entry is added.
-            _isEdit = JsonSerializer.TryDeserialize(Intent.GetStringExtra("Availability"), true, out AvailabilityModel availability) && availability != null;
+            _isEdit = JsonSerializer.TryDeserialize(Intent.GetStringExtra("Availability"), true, out AvailabilityModel availability);
             if (_isEdit)
             {
                 ViewModel.Availability = availability;

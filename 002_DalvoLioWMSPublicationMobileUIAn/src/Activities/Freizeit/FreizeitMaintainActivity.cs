@@ -47,7 +47,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Freizeit
             ViewModel = new FreizeitMaintainViewModel();
 
             // Only an entry tapped on the overview is passed; without it a new entry is added.
-            _isEdit = JsonSerializer.TryDeserialize(Intent.GetStringExtra(DataExchangeConstants.SerializedFreizeit), true, out FreizeitEntity freizeit) && freizeit != null;
+            _isEdit = JsonSerializer.TryDeserialize(Intent.GetStringExtra(DataExchangeConstants.SerializedFreizeit), true, out FreizeitEntity freizeit);
             if (_isEdit)
             {
                 ViewModel.Freizeit = freizeit;

@@ -164,9 +164,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.SchoolSchedule
 
             // The registration screen returns every pattern of the employee, so they are listed
             // without fetching them again.
-            if (requestCode == RequestCode && resultCode == Result.Ok && data != null
-                && JsonSerializer.TryDeserialize<List<Pattern>>(data.GetStringExtra(DataExchangeConstants.SerializedSchoolPatterns), true, out var patterns)
-                && patterns != null)
+            if (requestCode == RequestCode && resultCode == Result.Ok
+                && JsonSerializer.TryDeserialize<List<Pattern>>(data.GetStringExtra(DataExchangeConstants.SerializedSchoolPatterns), true, out var patterns))
             {
                 ViewModel.SetSchoolSchedulePatterns(patterns);
             }

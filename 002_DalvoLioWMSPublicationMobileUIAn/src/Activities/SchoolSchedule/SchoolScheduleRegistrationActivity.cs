@@ -175,9 +175,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.SchoolSchedule
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == RequestCode && resultCode == Result.Ok && data != null
-                && JsonSerializer.TryDeserialize(data.GetStringExtra(SchoolShiftExtra), true, out Shift shift)
-                && shift != null)
+            if (requestCode == RequestCode && resultCode == Result.Ok
+                && JsonSerializer.TryDeserialize(data.GetStringExtra(SchoolShiftExtra), true, out Shift shift))
             {
                 ViewModel.InsertSchoolShift(shift);
             }

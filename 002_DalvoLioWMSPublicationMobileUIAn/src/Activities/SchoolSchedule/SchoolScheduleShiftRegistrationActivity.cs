@@ -34,9 +34,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.SchoolSchedule
 
             ViewModel = new ShiftRegistrationViewModel();
 
-            // Without readable shifts the new one is checked against none.
             JsonSerializer.TryDeserialize(Intent.GetStringExtra(SchoolScheduleRegistrationActivity.SchoolShiftsExtra), true, out List<Shift> shifts);
-            ViewModel.SchoolScheduleShiftByDay = (shifts ?? new List<Shift>()).ToLookup(shift => shift.Day);
+            ViewModel.SchoolScheduleShiftByDay = shifts.ToLookup(shift => shift.Day);
 
             _daySpinner = FindViewById<Spinner>(Resource.Id.spinner_school_schedule_shift_day);
             _startTimeTextView = FindViewById<TextView>(Resource.Id.textview_school_schedule_shift_start);
