@@ -233,7 +233,14 @@ namespace Device
 
 		void Push(IEnumerable<string> pairs)
 		{
-			var data = pairs.Select(p => p.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+			// A word without '=' goes on the value before it, so a text may hold spaces.
+			var data = new Dictionary<string, string>();
+			string key = null;
+			foreach (var pair in pairs.Select(p => p.Split('=', 2)))
+			{
+				if (pair.Length == 2) data[key = pair[0]] = pair[1];
+				else if (key != null) data[key] += " " + pair[0];
+			}
 			var service = MessagingService();
 			if (service == null) Note("the app has no messaging service");
 			else service.OnMessageReceived(new Firebase.Messaging.RemoteMessage(data));

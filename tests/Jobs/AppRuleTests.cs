@@ -66,6 +66,8 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         private static string SignInWithNewDeviceToken(AndroidPushNotificationManager manager)
         {
             ModelTestEnvironment.Start();
+            // An earlier test's registration still running in the background would set the date.
+            SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, TimeSpan.FromSeconds(5));
             var expiry = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
             var token = ModelTestEnvironment.CreateToken($"{{\"employee_id\":12,\"client_code\":\"C7\",\"exp\":{expiry}}}");
             new UserAccount { Account = new Account("", new Dictionary<string, string> { { "access_token", token } }) }.Save();
@@ -89,8 +91,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         {
             var manager = new AndroidPushNotificationManager();
             var deviceToken = SignInWithNewDeviceToken(manager);
-            if (daysAgo.HasValue)
-                AppSettings.SettingsManager.AddOrUpdateValue(LastRegistrationDateKey, DateTime.Now.AddDays(-daysAgo.Value));
+            AppSettings.SettingsManager.AddOrUpdateValue(LastRegistrationDateKey, daysAgo.HasValue ? DateTime.Now.AddDays(-daysAgo.Value) : default(DateTime));
 
             if (registers)
                 RegisterAndWait(manager, deviceToken);

@@ -47,20 +47,16 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.TimeRegistration
             _buttonFaq.Click += NavigateToFaq;
         }
 
-        protected override void OnStart()
-        {
-            base.OnStart();
-
-            if (!IsFinishing && !BackFromPreviousActivity)
-            {
-                ViewModel.SyncInitialClockTimeStatus();
-            }
-        }
-
         protected override void OnResume()
         {
             base.OnResume();
             ViewModel.SyncInitialClockTimeStatusCompleted += SyncInitialClockTimeStatusCompleted;
+
+            // Asked once the answer is listened for.
+            if (!IsFinishing && !BackFromPreviousActivity)
+            {
+                ViewModel.SyncInitialClockTimeStatus();
+            }
         }
 
         protected override void OnPause()

@@ -48,23 +48,19 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.WorkedHours
             _workedHoursListView.Adapter = _workedHoursOverviewAdapter;
         }
 
-        protected override void OnStart()
-        {
-            base.OnStart();
-
-            // Skipped when returning from another screen, so the chosen week is kept.
-            if (!IsFinishing && !BackFromPreviousActivity)
-            {
-                ViewModel.GetAvailableWorkedHours();
-            }
-        }
-
         protected override void OnResume()
         {
             base.OnResume();
             ViewModel.GetAvailableWorkedHoursCompleted += GetAvailableWorkedHoursCompleted;
             ViewModel.GetWorkedHoursCompleted += GetWorkedHoursCompleted;
             _workedHoursAvailableWeeksSpinner.ItemSelected += WorkedHoursAvailableWeeksSpinnerItemSelected;
+
+            // Loaded once the answer is listened for; skipped when returning from another screen,
+            // so the chosen week is kept.
+            if (!IsFinishing && !BackFromPreviousActivity)
+            {
+                ViewModel.GetAvailableWorkedHours();
+            }
         }
 
         protected override void OnPause()
