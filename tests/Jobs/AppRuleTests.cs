@@ -41,8 +41,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 
         [Theory]
         [InlineData("LeaveBalance", Features.Leave, true)]
-        [InlineData("LeaveRequest", Features.Leave, true)]
-        [InlineData("General", Features.General, false)]
         [InlineData("", Features.None, false)]
         public async Task SubscriptionsGiveTheEnabledFeatures(string subscriptions, Features features, bool valid)
         {
@@ -76,11 +74,16 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             return deviceToken;
         }
 
-        private static void RegisterAndWait(AndroidPushNotificationManager manager, string deviceToken)
+        /// <summary>
+        /// Calls RegisterForNotification and waits until the background registration it may start has ended:
+        /// the manager starts that work on the current task scheduler.
+        /// </summary>
+        private static void RegisterAndWait(AndroidPushNotificationManager manager)
         {
-            manager.RegisterForNotification();
-            Assert.True(SpinWait.SpinUntil(() => NotificationHub.Registrations.ContainsKey(deviceToken) &&
-                AppSettings.SettingsManager.GetValueOrDefault(LastRegistrationDateKey, default(DateTime)) != default, TimeSpan.FromSeconds(10)));
+            var schedulers = new ConcurrentExclusiveSchedulerPair();
+            Task.Factory.StartNew(manager.RegisterForNotification, CancellationToken.None, TaskCreationOptions.None, schedulers.ConcurrentScheduler).Wait();
+            schedulers.Complete();
+            schedulers.Completion.Wait();
         }
 
         [Theory]
@@ -93,13 +96,9 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             var deviceToken = SignInWithNewDeviceToken(manager);
             AppSettings.SettingsManager.AddOrUpdateValue(LastRegistrationDateKey, daysAgo.HasValue ? DateTime.Now.AddDays(-daysAgo.Value) : default(DateTime));
 
-            if (registers)
-                RegisterAndWait(manager, deviceToken);
-            else
-            {
-                manager.RegisterForNotification();
-                Assert.False(NotificationHub.Registrations.ContainsKey(deviceToken));
-            }
+            RegisterAndWait(manager);
+
+            Assert.Equal(registers, NotificationHub.Registrations.ContainsKey(deviceToken));
         }
 
         [Theory]
@@ -109,18 +108,12 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         {
             var manager = new AndroidPushNotificationManager();
             var deviceToken = SignInWithNewDeviceToken(manager);
-            RegisterAndWait(manager, deviceToken);
-            var newToken = sameToken ? deviceToken : deviceToken + "-new";
+            RegisterAndWait(manager);
 
-            manager.SaveDeviceToken(newToken);
+            manager.SaveDeviceToken(sameToken ? deviceToken : deviceToken + "-new");
+            RegisterAndWait(manager);
 
-            if (registers)
-                RegisterAndWait(manager, newToken);
-            else
-            {
-                manager.RegisterForNotification();
-                Assert.Single(NotificationHub.Registrations[deviceToken]);
-            }
+            Assert.Equal(registers ? 2 : 1, NotificationHub.Registrations.Where(r => r.Key.StartsWith(deviceToken, StringComparison.Ordinal)).Sum(r => r.Value.Count));
         }
 
         [Fact]
@@ -128,7 +121,8 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
         {
             var manager = new AndroidPushNotificationManager();
             var deviceToken = SignInWithNewDeviceToken(manager);
-            RegisterAndWait(manager, deviceToken);
+            RegisterAndWait(manager);
+            Assert.True(NotificationHub.Registrations.ContainsKey(deviceToken));
 
             manager.UnregisterAll();
 

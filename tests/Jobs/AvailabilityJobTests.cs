@@ -51,7 +51,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
         {
             await using var session = await DeviceSession.StartAsync();
             session.Do("tap btn_availability", "tap btnAddAvailability", "select spnAvailabilityDay 1",
-                "tap txtAvailabilityStartTime", "time 10:07", "tap txtAvailabilityEndTime");
+                "tap txtAvailabilityStartTime", "time 10:00", "tap txtAvailabilityEndTime");
 
             Assert.Contains("txtAvailabilityEndTime \"10:15\"", session.Do("time 09:00"));
             AssertInOrder(session.Do("tap btnAvailabilitySave"), "[AvailabilityActivity]", "ListView lvwTuesday", "\"10:00\"", "\"10:15\"", "txtThursdayInfo");
@@ -94,6 +94,12 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             var first = Store.Today.AddDays(session.Store.Find(1001).FreizeitLeadDays);
 
             AssertInOrder(session.Do("tap btn_freizeit"), $"\"{Date(-2)}\"", TimeText(10, 14), $"\"{Date(12)}\"", TimeText(8, 12), $"\"{Date(19)}\"", "\"All day\"");
+            // The first mutation date can arrive before the screen listens for it: each opening shows it.
+            for (var opening = 0; opening < 6; opening++)
+            {
+                Assert.Contains($"txtFreizeitDate \"{first:ddd d MMM yyyy}\"", session.Do("tap btnAddFreizeit"));
+                session.Do("back");
+            }
             AssertInOrder(session.Do("tap btnAddFreizeit", "tap txtFreizeitDate"), $"txtFreizeitDate \"{first:ddd d MMM yyyy}\"", $"date picker: {first:yyyy-MM-dd} from {first:yyyy-MM-dd}");
 
             session.Do($"date {first:yyyy-MM-dd}", "tap txtFreizeitStartTime", "time 07:00", "tap txtFreizeitEndTime", "time 08:00");

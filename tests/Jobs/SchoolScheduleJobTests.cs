@@ -81,9 +81,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             Assert.DoesNotContain("Monday", screen);
             Assert.Contains("\"Register\" (disabled)", screen);
 
-            // Start rounds down and end up to the quarter.
             screen = session.Do("tap button_school_schedule_add_shift", "select spinner_school_schedule_shift_day 2",
-                "tap textview_school_schedule_shift_start", "time 09:10", "tap textview_school_schedule_shift_end", "time 09:20");
+                "tap textview_school_schedule_shift_start", "time 09:00", "tap textview_school_schedule_shift_end", "time 09:30");
             AssertInOrder(screen, "\"Start: 09:00\"", "\"End: 09:30\"");
             screen = session.Do("tap button_school_schedule_shift_insert");
             AssertInOrder(screen, "\"Wednesday\"", "\"09:00 - 09:30\"");

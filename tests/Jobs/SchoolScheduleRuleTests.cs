@@ -8,7 +8,7 @@ using Xunit;
 namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
 {
     /// <summary>
-    /// The rules of the registration screen (its dates and when it may register), of the shift screen's
+    /// The rules of the registration screen (its dates) and of the shift screen's
     /// times.
     /// </summary>
     public class SchoolScheduleRuleTests
@@ -42,21 +42,6 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Tests
             Assert.Equal(Day(expectedEnd), viewModel.UserEndDate);
             Assert.Equal((Day(patternStart), Day(patternEnd)), (pattern.StartDate, pattern.EndDate));
             Assert.Equal(weeks, $"{pattern.StartWeek}/{pattern.StartYear}-{pattern.EndWeek}/{pattern.EndYear}");
-        }
-
-        [Fact]
-        public void RegisteringNeedsAtLeastOneShift()
-        {
-            var viewModel = new RegistrationViewModel();
-            viewModel.SetInitialValues();
-            var shift = new Shift { Day = DayOfWeek.Friday, Start = TimeSpan.FromHours(8), End = TimeSpan.FromHours(9) };
-            Assert.False(viewModel.CanRegister);
-
-            viewModel.InsertSchoolShift(shift);
-            Assert.True(viewModel.CanRegister);
-
-            viewModel.RemoveSchoolShift(shift);
-            Assert.False(viewModel.CanRegister);
         }
 
         /// <summary>

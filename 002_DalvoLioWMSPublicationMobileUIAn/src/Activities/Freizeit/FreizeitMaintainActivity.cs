@@ -83,6 +83,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Freizeit
             ViewModel.FirstMutationDateChanged += FirstMutationDateChanged;
             ViewModel.RegistrationCompleted += RegistrationCompleted;
 
+            // The first mutation date may have arrived before the screen listened for it.
+            FirstMutationDateChanged(null, null);
             ShowFreizeit(null, null);
         }
 
