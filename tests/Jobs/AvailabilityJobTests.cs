@@ -4,6 +4,8 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using DalvoLio.WMS.Publication.Mobile.Model.Networking.Authentication;
+using DalvoLio.WMS.Publication.Mobile.Model.Tests;
 using server::DalvoLio.WMS.Publication.WebApi.Contract.Availability;
 using server::PublicationServer;
 using Xunit;
@@ -105,6 +107,18 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Tests
             session.Do($"date {first:yyyy-MM-dd}", "tap txtFreizeitStartTime", "time 07:00", "tap txtFreizeitEndTime", "time 08:00");
             AssertInOrder(session.Do("tap btnFreizeitSave"), "[FreizeitActivity]", $"\"{Date(-2)}\"", $"\"{first:ddd d MMM yyyy}\"", TimeText(7, 8), $"\"{Date(12)}\"");
             Assert.Contains(session.Store.Find(1001).Freizeit, f => f.Date == first && f.StartTime == TimeSpan.FromHours(7));
+        }
+
+        [Fact]
+        public async Task FreizeitAddScreenOpenedAfterTheSignInExpiredGivesTheEmployeeError()
+        {
+            await using var session = await DeviceSession.StartAsync();
+            session.Do("tap btn_freizeit");
+            var expired = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeSeconds();
+            new UserAccount().ReplaceAccessToken(ModelTestEnvironment.CreateToken($"{{\"employee_id\":1001,\"exp\":{expired}}}"));
+
+            Assert.DoesNotContain("app crashed", session.Do("tap btnAddFreizeit"));
+            Assert.Contains("Your employee details are unknown.", session.Do("tap btnFreizeitSave"));
         }
 
         [Fact]

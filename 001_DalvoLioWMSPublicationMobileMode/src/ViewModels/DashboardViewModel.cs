@@ -34,8 +34,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
             ApplicableFeatures = Features.None;
             EnabledFeatures = Features.None;
 
-            // All three services start with the token read here; after renewal only the renew
-            // service is updated with the new token.
+            // All three services start with the token read here and are given each renewed token.
             string accessToken = UserAccount.AccessToken;
             _accessTokenRenewService = new AccessTokenRenewService(accessToken);
             _publicationAuthorizationService = new PublicationAuthorizationService(accessToken);
@@ -97,6 +96,8 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
                 // from the new payload.
                 UserAccount.ReplaceAccessToken(accessTokenResult.Value);
                 _accessTokenRenewService.SetAccessToken(accessTokenResult.Value);
+                _publicationAuthorizationService.SetAccessToken(accessTokenResult.Value);
+                _publicationFeatureEnvironmentRegionService.SetAccessToken(accessTokenResult.Value);
                 PublicationUrl = UserAccount.Payload.PublicationUrl;
 
                 HttpValuedResult<string> publicationAuthorizationResult = await _publicationAuthorizationService.GetAuthorization(PublicationUrl);
@@ -106,6 +107,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
                 {
                     UserAccount.ReplaceAccessToken(publicationAuthorizationResult.Value);
                     _accessTokenRenewService.SetAccessToken(publicationAuthorizationResult.Value);
+                    _publicationFeatureEnvironmentRegionService.SetAccessToken(publicationAuthorizationResult.Value);
                 }
 
                 AccessTokenPayload accessTokenPayload = UserAccount.Payload;

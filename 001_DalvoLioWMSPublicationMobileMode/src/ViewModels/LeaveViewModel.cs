@@ -396,9 +396,9 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
             // likewise restored without raising AllDayChanged.
             _startTime = EarliestLeaveRequestDate;
             _endTime = EarliestLeaveRequestDate;
-            // Goes through the property so the remaining character count is recalculated and
-            // announced.
-            LeaveRequestDescription = null;
+            // The count is recalculated and announced even when no remark was typed.
+            _leaveRequestDescription = null;
+            CalculateYetToAllowLeaveRequestDescriptionCharacters();
             _allDay = true;
         }
 

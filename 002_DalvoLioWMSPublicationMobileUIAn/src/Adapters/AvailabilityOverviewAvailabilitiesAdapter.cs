@@ -57,18 +57,24 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
             }
             else
             {
-                // The time fields and the label are not made visible again here, so a recycled row
-                // that last held an all-day slot keeps them hidden.
+                // The time fields and the label are shown again, as a recycled row may last have
+                // held an all-day slot.
+                txtVonTimeSpan.Visibility = ViewStates.Visible;
+                txtBisTimeSpan.Visibility = ViewStates.Visible;
+                txtVonLabel.Visibility = ViewStates.Visible;
                 txtUnkownDisplayText.Visibility = ViewStates.Gone;
                 txtVonTimeSpan.Text = _objects[position].Start.ToString(@"hh\:mm");
                 txtBisTimeSpan.Text = _objects[position].End.ToString(@"hh\:mm");
             }
 
-            // A new handler is added on every GetView call. Recycled views collect several
-            // handlers, and a tap then fires ItemTapped once for each. ItemTapped must be set, or
-            // a tap throws.
-            view.Click += (sender, args) => { ItemTapped(sender, new AvailabilityEventArgs(_objects[position])); };
-            imgClock.Click += (sender, args) => { ItemTapped(sender, new AvailabilityEventArgs(_objects[position])); };
+            // The handlers are added once, when the row is inflated, and take the slot the row
+            // shows now from its tag. ItemTapped must be set, or a tap throws.
+            view.Tag = position;
+            if (convertView == null)
+            {
+                view.Click += (sender, args) => { ItemTapped(sender, new AvailabilityEventArgs(_objects[(int)view.Tag])); };
+                imgClock.Click += (sender, args) => { ItemTapped(sender, new AvailabilityEventArgs(_objects[(int)view.Tag])); };
+            }
 
             return view;
         }

@@ -112,8 +112,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
             if (requestStateTextView != null)
             {
                 // The state label's background has to be a GradientDrawable, otherwise this cast
-                // throws.
-                var shape = (GradientDrawable) requestStateTextView.Background;
+                // throws. It is made mutable first, so each row keeps its own state colour.
+                var shape = (GradientDrawable) requestStateTextView.Background.Mutate();
 
                 requestStateTextView.Text = _localizedStates[leaveRequestDetail.State];
                 shape.SetColor(ColorHelper.LeaveRequestColor(leaveRequestDetail.State));

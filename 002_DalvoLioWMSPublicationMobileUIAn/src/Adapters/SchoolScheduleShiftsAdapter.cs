@@ -157,8 +157,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
         {
             int presentShiftCellsCount = container.ChildCount;
 
-            // Existing cells are discarded when their first child's id matches the layout for the
-            // requested mode; otherwise they are only trimmed or topped up.
+            // Existing cells are discarded in edit mode, and when they are edit cells in read-only
+            // mode; otherwise they are only trimmed or topped up.
             if (presentShiftCellsCount > 0 && ToDeleteAllSubviews(container, editMode))
             {
                 presentShiftCellsCount = 0;
@@ -200,11 +200,11 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
             // Only called when the container has children, so child 0 exists.
             View childView = container.GetChildAt(0);
 
-            if (editMode && childView.Id == Resource.Id.textview_edit_school_schedule_details_shift)
+            if (editMode)
             {
                 return true;
             }
-            else if (!editMode && childView.Id == Resource.Id.textview_details_school_schedule_shift)
+            else if (childView.Id == Resource.Id.textview_edit_school_schedule_details_shift)
             {
                 return true;
             }

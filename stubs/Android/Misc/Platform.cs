@@ -44,7 +44,11 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-	public class Drawable : Java.Lang.Object { }
+	public class Drawable : Java.Lang.Object
+	{
+		/// <summary>Each inflated view has a drawable of its own here, so it is already mutable.</summary>
+		public Drawable Mutate() => this;
+	}
 
 	public class ColorDrawable : Drawable
 	{

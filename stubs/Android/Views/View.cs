@@ -24,6 +24,7 @@ namespace Android.Views
 		public float Alpha { get; set; } = 1f;
 		public ViewGroup Parent { get; internal set; }
 		public Drawable Background { get; set; }
+		public Java.Lang.Object Tag { get; set; }
 		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(-1, -2);
 		public int Height => LayoutParameters?.Height > 0 ? LayoutParameters.Height : 0;
 		public int MeasuredHeight { get; private set; }

@@ -87,6 +87,9 @@ namespace Android.Widget
 		/// <summary>The row views, realised from the adapter.</summary>
 		public abstract IReadOnlyList<View> Rows { get; }
 
+		/// <summary>The device shows every row, so the list never scrolls.</summary>
+		public int FirstVisiblePosition => 0;
+
 		/// <summary>A tap on a row (false when the row is not there or not enabled).</summary>
 		public virtual bool PerformItemClick(int position)
 		{

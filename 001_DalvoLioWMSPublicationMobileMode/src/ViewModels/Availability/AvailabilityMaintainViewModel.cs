@@ -173,9 +173,9 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
 		private void CalculateEndTime()
 		{
 			CalculateMinimumEndTime();
-			// The end time is moved only when it is not after the start, e.g. start 10:00 and end
-			// 09:30 give end 10:15; an end of 11:00 is kept.
-			if (EndTime <= StartTime)
+			// The end time is moved only when it is less than 15 minutes after the start, e.g.
+			// start 10:00 and end 10:05 give end 10:15; an end of 11:00 is kept.
+			if (EndTime < MinimumEndTime)
 			{
 				EndTime = MinimumEndTime;
 			}
@@ -223,12 +223,13 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
 
 			if (ValidateEmployee())
 			{
-				// The first entry is kept and updated; every later entry is deleted, and the
-				// delete results are not checked.
+				// The first entry is kept and updated; every later entry is deleted, and a failed
+				// delete stops the merge with its error.
 				var idsToDelete = availabilities.Select(a => a.Id).Skip(1);
 				foreach (var id in idsToDelete)
 				{
-					await _availabilityService.DeleteEmployeeAvailability(PublicationUrl, (long)EmployeeId, id);
+					if (!ValidateResult(await _availabilityService.DeleteEmployeeAvailability(PublicationUrl, (long)EmployeeId, id)))
+						return;
 				}
 
 				var newAvailability = Mapper.Map<Entities.Availability.Availability, EmployeeAvailability>(availabilities.First());

@@ -50,7 +50,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
 
             if (!ValidateEmployee())
             {
-                // IsBusy stays true on this early return.
+                // The coded error raised by ValidateEmployee has cleared IsBusy.
                 return;
             }
 

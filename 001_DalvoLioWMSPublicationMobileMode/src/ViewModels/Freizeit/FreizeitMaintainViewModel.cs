@@ -32,8 +32,11 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
 
         private async void GetFirstMutationDate()
         {
-            // EmployeeId.Value throws if no employee is set; this call runs from the constructor
-            // without a ValidateEmployee check.
+            // Runs from the constructor, so without an employee the coded error is raised before
+            // EmployeeId.Value is read.
+            if (!ValidateEmployee())
+                return;
+
             var result = await _freizeitService.GetEmployeeFirstMutationDate(PublicationUrl, EmployeeId.Value);
             if (ValidateResult(result))
             {
@@ -184,9 +187,9 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
         private void CalculateEndTime()
         {
             CalculateMinimumEndTime();
-            // Because the end is only bumped when it is not after the start, an existing later end
-            // survives a start change.
-            if (EndTime <= StartTime)
+            // The end is only bumped when it is less than 15 minutes after the start, so an
+            // existing later end survives a start change.
+            if (EndTime < MinimumEndTime)
             {
                 EndTime = MinimumEndTime;
             }

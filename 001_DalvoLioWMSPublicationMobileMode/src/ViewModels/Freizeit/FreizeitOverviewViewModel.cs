@@ -55,7 +55,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
 			// Clears the list before validation, so an invalid employee leaves an empty list
 			// rather than stale entries.
 			ResetShifts();
-			// Returning here leaves IsBusy set to true.
+			// The coded error raised by ValidateEmployee has cleared IsBusy.
 			if (!ValidateEmployee()) return;
 
 			var result =

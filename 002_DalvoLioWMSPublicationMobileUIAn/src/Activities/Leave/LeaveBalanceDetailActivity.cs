@@ -72,9 +72,9 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Leave
                 _expandableListView.CollapseGroup(_lastExpandedGroupPosition);
             }
 
-            // GetChildAt counts visible child views, not adapter positions, so once the list has
-            // scrolled this may return a different row or null.
-            var view = _expandableListView.GetChildAt(e.GroupPosition);
+            // GetChildAt counts visible child views, not adapter positions, so the first visible
+            // position is taken off; the groups above are all collapsed.
+            var view = _expandableListView.GetChildAt(e.GroupPosition - _expandableListView.FirstVisiblePosition);
             // Animates the view's height from 0 up to its current height to slide it open.
             slideAnimator(0, view.Height, view).Start();
             _lastExpandedGroupPosition = e.GroupPosition;

@@ -38,8 +38,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Leave
             var leaveActivity = (LeaveActivity) Activity;
             ViewModel = leaveActivity.ViewModel;
 
-            // Subscribes on every resume and never unsubscribes here, so repeated resumes add
-            // further handlers for the same event.
+            // Removed first, so repeated resumes keep one handler for the event.
+            ViewModel.GetLeaveBalanceCompleted -= HandleGetLeaveBalanceCompleted;
             ViewModel.GetLeaveBalanceCompleted += HandleGetLeaveBalanceCompleted;
             ViewModel.GetEmployeeLeaveBalance();
         }

@@ -55,8 +55,8 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Leave
             var leaveActivity = (LeaveActivity) Activity;
             ViewModel = leaveActivity.ViewModel;
 
-            // This subscribes again on every resume and is never unsubscribed in this class, so
-            // the handler can run more than once per load.
+            // Removed first, so the handler runs once per load however often the fragment resumes.
+            ViewModel.GetLeaveRequestCompleted -= HandleGetLeaveRequestCompleted;
             ViewModel.GetLeaveRequestCompleted += HandleGetLeaveRequestCompleted;
 
             // The adapter is rebuilt for each resume so it binds to the view model that is current

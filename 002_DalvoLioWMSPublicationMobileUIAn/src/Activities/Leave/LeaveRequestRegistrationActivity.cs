@@ -73,11 +73,16 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Leave
 
         private void LeaveRegistrationSendClick(object sender, EventArgs eventArgs)
         {
-            // This subscription is added on each tap, so tapping send twice leaves two handlers
-            // that both call Close.
-            ViewModel.RegisterLeaveRequestCompleted += (object o, EventArgs args) => Close(false);
+            // Removed first, so tapping send again leaves one handler that calls Close.
+            ViewModel.RegisterLeaveRequestCompleted -= RegisterLeaveRequestCompleted;
+            ViewModel.RegisterLeaveRequestCompleted += RegisterLeaveRequestCompleted;
 
             ViewModel.RegisterEmployeeLeaveRequest();
+        }
+
+        private void RegisterLeaveRequestCompleted(object sender, EventArgs e)
+        {
+            Close(false);
         }
 
         /// <summary>
