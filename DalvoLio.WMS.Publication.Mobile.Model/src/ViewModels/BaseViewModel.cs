@@ -121,7 +121,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
         {
             if (!EmployeeId.HasValue)
             {
-                OnCodedErrorOccurred(new CodedErrorEventArgs(4));
+                OnCodedErrorOccurred(new CodedErrorEventArgs(ErrorConstants.UserUnknown));
                 return false;
             }
 
@@ -132,7 +132,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
         {
             if (!ShopId.HasValue)
             {
-                OnCodedErrorOccurred(new CodedErrorEventArgs(6));
+                OnCodedErrorOccurred(new CodedErrorEventArgs(ErrorConstants.ShopUnknown));
                 return false;
             }
 

@@ -142,7 +142,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
                 {
                     _pushNotificationManager.UnregisterAll();
                     // Error code 4 matches the one ValidateEmployee raises for a missing employee.
-                    OnCodedErrorOccurred(new CodedErrorEventArgs(4));
+                    OnCodedErrorOccurred(new CodedErrorEventArgs(ErrorConstants.UserUnknown));
                 }
             }
             else
