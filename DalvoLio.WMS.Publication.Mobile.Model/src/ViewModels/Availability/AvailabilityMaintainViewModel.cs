@@ -166,7 +166,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
 			MaxStartTime = new TimeSpan(23, 30, 0);
 			MaxEndTime = new TimeSpan(23, 45, 0);
 			MinStartTime = TimeSpan.Zero;
-			MinimumEndTime = Availability.Start.Add(new TimeSpan(0, 15, 0));
+			MinimumEndTime = Availability.Start.Add(new TimeSpan(0, ViewModelConstants.SupportedMinuteIntervals, 0));
 			AllDay = false;
 		}
 
@@ -185,7 +185,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
 		{
 			// Adding 15 minutes is not capped, so a start of 23:50 gives 1.00:05:00, which is past
 			// midnight.
-			MinimumEndTime = StartTime.Add(new TimeSpan(0, 15, 0));
+			MinimumEndTime = StartTime.Add(new TimeSpan(0, ViewModelConstants.SupportedMinuteIntervals, 0));
 		}
 
 		protected virtual void OnAllDayChanged()

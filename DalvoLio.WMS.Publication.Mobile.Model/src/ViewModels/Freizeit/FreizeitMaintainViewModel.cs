@@ -173,7 +173,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
             MaxEndTime = new TimeSpan(23, 45, 00);
 
             MinStartTime = TimeSpan.Zero;
-            MinimumEndTime = Freizeit.Start.Add(new TimeSpan(00, 15, 00));
+            MinimumEndTime = Freizeit.Start.Add(new TimeSpan(00, ViewModelConstants.SupportedMinuteIntervals, 00));
             AllDay = false;
         }
 
@@ -197,7 +197,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
 
         public void CalculateMinimumEndTime()
         {
-            MinimumEndTime = StartTime.Add(new TimeSpan(00, 15, 00));
+            MinimumEndTime = StartTime.Add(new TimeSpan(00, ViewModelConstants.SupportedMinuteIntervals, 00));
         }
         #endregion
 

@@ -143,7 +143,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.SchoolSchedule
 
             MinStartTime = TimeSpan.Zero;
             // Start 08:00 gives a minimum end of 08:15.
-            MinimumEndTime = _startTime.Add(new TimeSpan(00, 15, 00));
+            MinimumEndTime = _startTime.Add(new TimeSpan(00, ViewModelConstants.SupportedMinuteIntervals, 00));
         }
 
 
@@ -201,7 +201,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.SchoolSchedule
         private void CalculateMinimumTime()
         {
             // Start 23:30, the maximum, gives 23:45, which equals MaxEndTime.
-            MinimumEndTime = StartTime.Add(new TimeSpan(00, 15, 00));
+            MinimumEndTime = StartTime.Add(new TimeSpan(00, ViewModelConstants.SupportedMinuteIntervals, 00));
         }
         #endregion
     }
