@@ -64,7 +64,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Utilities
                 {
                     // Only properties are made writable; fields and other members keep the default
                     // writability.
-                    if (member as PropertyInfo is PropertyInfo property)
+                    if (member is PropertyInfo property)
                     {
                         var hasPrivateSetter = property.GetSetMethod(true) != null;
                         jProperty.Writable = hasPrivateSetter;
