@@ -101,7 +101,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Availability
 
         private void ReloadData(object sender, EventArgs e)
         {
-            var financialYear = ViewModel.WeekAvailabilities.Availabilities;
+            var weekAvailabilities = ViewModel.WeekAvailabilities.Availabilities;
 
             var messageIds = new[] { Resource.Id.txtMondayInfo, Resource.Id.txtTuesdayInfo, Resource.Id.txtWednesdayInfo, Resource.Id.txtThursdayInfo, Resource.Id.txtFridayInfo, Resource.Id.txtSaturdayInfo, Resource.Id.txtSundayInfo };
             var availabilityIds = new[] { Resource.Id.lvwMonday, Resource.Id.lvwTuesday, Resource.Id.lvwWednesday, Resource.Id.lvwThursday, Resource.Id.lvwFriday, Resource.Id.lvwSaturday, Resource.Id.lvwSunday };
@@ -120,7 +120,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Availability
                 var offset = ((int)day + 6) % 7;
                 // Where never returns null, so the null check has no effect, and an empty day
                 // gives an empty array.
-                var dayAvailability = financialYear.Where(d => d.Day == day)?.ToArray();
+                var dayAvailability = weekAvailabilities.Where(d => d.Day == day)?.ToArray();
 
                 var availabilityListView = FindViewById<ListView>(availabilityIds[offset]);
                 if (dayAvailability.Any())
