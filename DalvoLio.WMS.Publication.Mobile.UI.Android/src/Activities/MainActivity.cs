@@ -120,7 +120,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
                 // The pattern alternates off and on times in milliseconds: wait 200, vibrate 400,
                 // wait 100, vibrate 400.
                 notificationChannel.SetVibrationPattern(new long[] { 200, 400, 100, 400 });
-                notificationChannel.LightColor = (int)ColorHelper.DalvoLioColor;
+                notificationChannel.LightColor = ColorHelper.DalvoLioColor;
                 notificationChannel.EnableLights(true);
                 notificationChannel.EnableVibration(true);
 

@@ -65,7 +65,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Leave
             // Label text and background colour both come from the request state, so every
             // RequestState value needs a localized string.
             txtLeaveRequestDetailState.Text = stateStrings[leaveRequestDetail.State];
-            drawable.SetColor((int)ColorHelper.LeaveRequestColor(leaveRequestDetail.State));
+            drawable.SetColor(ColorHelper.LeaveRequestColor(leaveRequestDetail.State));
         }
     }
 }
