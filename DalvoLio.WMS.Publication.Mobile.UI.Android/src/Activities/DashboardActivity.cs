@@ -228,7 +228,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities
 
             // This tile depends on ApplicableFeatures, not EnabledFeatures; once applicable it is
             // shown and then enabled or disabled like the rest.
-            if (((int)ViewModel.ApplicableFeatures & (int)Features.Freizeit) == (int)Features.Freizeit)
+            if ((ViewModel.ApplicableFeatures & Features.Freizeit) == Features.Freizeit)
             {
                 _buttonFreizeit.Visibility = ViewStates.Visible;
                 SetButtonAttributes(Features.Freizeit, _buttonFreizeit);
