@@ -4,6 +4,7 @@ using Android.Graphics;
 using System;
 using Android.OS;
 using Android.Widget;
+using DalvoLio.WMS.Publication.Mobile.Model;
 namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Common
 {
     /// <summary>
@@ -86,7 +87,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Common
             }
 
             // calculate the rest of time when calendar's minutes are divided by 15 (because 15 is lowest interval in selection)
-            int restMinutes = minute % 15;
+            int restMinutes = minute % ViewModelConstants.SupportedMinuteIntervals;
 
             // if the minutes are OK (divided by 15 with no rest), nothing is to do
             if (restMinutes != 0)
@@ -101,7 +102,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Common
                         // Later: 10:07 becomes 10:15, and 10:52 becomes 10:60, which TimeSpan
                         // normalises to 11:00. 23:46 never gets here because it is already clamped
                         // to 23:45.
-                        int diffMinutes = 15 - restMinutes;
+                        int diffMinutes = ViewModelConstants.SupportedMinuteIntervals - restMinutes;
                         minute += diffMinutes;
                         break;
                 }
