@@ -68,7 +68,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Adapters
             var shift = this[position];
             var shiftDate = shift.StartTime.Date;
 
-            var inflater = (LayoutInflater)_context.GetSystemService("layout_inflater");
+            var inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
             var layoutId = Resource.Layout.ScheduleOverviewItem;
             // A shift is matched as one subtype or the other, never both; a plain shift leaves
             // both null and keeps the default layout.
