@@ -371,8 +371,8 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels
             // before calling.
             bool accept = eligibleReplacementShift.ResponseState == ReplacementResponseState.Accepted;
 
-			var getRequestedReplacementsResult = await _replacementService.RespondToEligibleRequest(PublicationUrl, ShopId.Value, EmployeeId.Value, eligibleReplacementShift.Year, eligibleReplacementShift.Week, accept, detail);
-			if (ValidateResult(getRequestedReplacementsResult))
+			var respondToEligibleRequestResult = await _replacementService.RespondToEligibleRequest(PublicationUrl, ShopId.Value, EmployeeId.Value, eligibleReplacementShift.Year, eligibleReplacementShift.Week, accept, detail);
+			if (ValidateResult(respondToEligibleRequestResult))
 			{
 				if (accept)
 				{

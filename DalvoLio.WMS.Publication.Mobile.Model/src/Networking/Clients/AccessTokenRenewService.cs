@@ -18,8 +18,8 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.Networking.Clients
         {
             // The identity endpoint follows the environment currently selected, so renewal goes to
             // the matching server.
-            var publicationUrl = DependencyService.Get<IEnvironmentSettingsProvider>().GetEnvironmentSettings().PublicationIdentityEndpoint;
-            var requestUri = $"{publicationUrl}connect/v2/accessTokenRenew";
+            var identityEndpoint = DependencyService.Get<IEnvironmentSettingsProvider>().GetEnvironmentSettings().PublicationIdentityEndpoint;
+            var requestUri = $"{identityEndpoint}connect/v2/accessTokenRenew";
             var httpResult = await this.PerformOAuth2GetCall<JObject>(requestUri);
 
             // Only the error code is checked; a functional message on the response is dropped.

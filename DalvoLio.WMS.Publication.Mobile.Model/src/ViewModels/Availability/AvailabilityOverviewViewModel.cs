@@ -46,7 +46,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
             IsBusy = true;
             // Clearing the shown shifts before validation means an invalid employee leaves an
             // empty overview rather than stale data from a previous load.
-            ResetShifts();
+            ResetAvailabilities();
 
             if (!ValidateEmployee())
             {
@@ -69,7 +69,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Availability
             IsBusy = false;
         }
 
-        private void ResetShifts()
+        private void ResetAvailabilities()
         {
             SetAvailability(Enumerable.Empty<Availability>().ToList());
         }

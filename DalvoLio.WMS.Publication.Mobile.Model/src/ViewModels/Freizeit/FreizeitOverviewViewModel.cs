@@ -54,7 +54,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
 
 			// Clears the list before validation, so an invalid employee leaves an empty list
 			// rather than stale entries.
-			ResetShifts();
+			ResetFreizeit();
 			// The coded error raised by ValidateEmployee has cleared IsBusy.
 			if (!ValidateEmployee()) return;
 
@@ -76,7 +76,7 @@ namespace DalvoLio.WMS.Publication.Mobile.Model.ViewModels.Freizeit
 			IsBusy = false;
 		}
 
-		private void ResetShifts()
+		private void ResetFreizeit()
 		{
 			SetFreizeit(Enumerable.Empty<Entities.Freizeit.Freizeit>().ToList());
 		}

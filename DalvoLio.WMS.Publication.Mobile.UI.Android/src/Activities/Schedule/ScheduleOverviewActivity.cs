@@ -189,7 +189,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
             _scheduleUnavailableReasonTextView.Text = GetString(resourceMessageId);
         }
 
-        private void ShowShiftRegistrationDialog()
+        private void ShowShiftReplacementDialog()
         {
             // The dialog and its views are built once and reused; on reuse only the reason field
             // is cleared, so old text never carries over.
@@ -265,7 +265,7 @@ namespace DalvoLio.WMS.Publication.Mobile.UI.Android.Activities.Schedule
             if (ViewModel.Shifts[e.Position].IsReplaceable && ViewModel.HasReplacementSubscription)
             {
                 ViewModel.ShiftToReplace = ViewModel.Shifts[e.Position];
-                ShowShiftRegistrationDialog();
+                ShowShiftReplacementDialog();
             }
         }
 
